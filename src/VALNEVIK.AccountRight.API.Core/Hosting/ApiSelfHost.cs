@@ -1,0 +1,58 @@
+using VALNEVIK.AccountRight.API.Core.Hosting;
+using VALNEVIK.AccountRight.API.Core.Logging;
+using System;
+using System.ServiceModel;
+using System.Threading;
+
+namespace VALNEVIK.AccountRight.API.Core.Hosting
+{
+    using System.Configuration;
+    using System.Web.Http.SelfHost;
+
+    public class ApiSelfHost
+    {
+        private static readonly object InternalServiceHostLocker = new object();
+        private static readonly AutoResetEvent ResetEvent = new AutoResetEvent(false);
+
+        public static void Start(string installationAddress, ApiExecutionContext context, Action<HttpSelfHostConfiguration, Autofac.ILifetimeScope> postStartAction, long maxReceivedMessageSize = 1048576L, HostNameComparisonMode hostNameComparisonMode = HostNameComparisonMode.StrongWildcard)
+        {
+            if (string.IsNullOrEmpty(installationAddress))
+            {
+                throw new ConfigurationErrorsException("Base Address is not provided in configuration File");
+            }
+
+            Thread.SetData(Thread.GetNamedDataSlot("SolutionRoot"), "bin");
+
+            var configuration = new HttpSelfHostConfiguration(installationAddress)
+            {
+                MaxReceivedMessageSize = maxReceivedMessageSize,
+                HostNameComparisonMode = hostNameComparisonMode
+            };
+
+            var container = configuration.Configure(context);
+
+            Start(configuration, container, postStartAction);
+        }
+
+        public static void Start(HttpSelfHostConfiguration configuration, Autofac.ILifetimeScope container, Action<HttpSelfHostConfiguration, Autofac.ILifetimeScope> postStartAction)
+        {
+            lock (InternalServiceHostLocker)
+            {
+                using (var httpHost = new HttpSelfHostServer(configuration))
+                {
+                    httpHost.OpenAsync().Wait();
+
+                    postStartAction(configuration, container);
+
+                    ResetEvent.WaitOne();
+                }
+            }
+        }
+
+        public static void Stop()
+        {
+            ResetEvent.Set();
+            ResetEvent.Reset();
+        }
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace VALNEVIK.AccountRight.API.Core.Auth
+{
+	public class AuthorisationPolicyParseException : Exception
+    {
+        public AuthorisationPolicyParseException(string message) : base(message)
+        { }
+    }
+}

@@ -1,0 +1,82 @@
+using System;
+using System.Net;
+using System.Net.Http;
+using System.Text.RegularExpressions;
+using System.Web.Http;
+using System.Web.Http.Controllers;
+using System.Web.Http.Dispatcher;
+using System.Web.Http.Routing;
+using VALNEVIK.AccountRight.API.Core.Base;
+using VALNEVIK.AccountRight.API.Core.Extensions;
+using SDammann.WebApi.Versioning;
+
+namespace VALNEVIK.AccountRight.API.Core
+{
+    public sealed class ValnevikVersionHeaderVersionedControllerSelector : VersionedControllerSelector
+    {
+        private const string IsVersionedKey = "versioned";
+        private const string PrefixKey = "prefix";
+
+        private readonly Regex _versionMatch = new Regex("v(?<version>\\d+)");
+
+        public ValnevikVersionHeaderVersionedControllerSelector(HttpConfiguration configuration) : base(configuration)
+        {
+        }
+
+        private static bool IsVersioned(HttpRequestMessage request)
+        {
+            IHttpRouteData routeData = request.GetRouteData();
+            object value;
+            return routeData.Values.TryGetValue(IsVersionedKey, out value) && (bool)value;
+        }
+
+        private static string GetPrefix(HttpRequestMessage request)
+        {
+            IHttpRouteData routeData = request.GetRouteData();
+            object value;
+            routeData.Values.TryGetValue(PrefixKey, out value);
+            return (string)value;
+        }
+
+        protected override ControllerIdentification GetControllerIdentificationFromRequest(HttpRequestMessage request)
+        {
+            if (request == null)
+            {
+                throw new ArgumentNullException("request");
+            }
+
+            string controllerName;
+            HttpResponseMessage ex;
+            try
+            {
+                controllerName = GetControllerNameFromRequest(request);
+            }
+            catch (NullReferenceException)
+            {
+                ex = request.CreateResponse(HttpStatusCode.NotFound);
+                ex.Headers.Add("x-valnevik-webapiexception", "V1.0");
+                throw new HttpResponseException(ex);
+            }
+            string controllerIdentifier = GetPrefix(request) + controllerName;
+            bool isVersioned = IsVersioned(request);
+            if (!isVersioned)
+            {
+                return new ControllerIdentification(controllerIdentifier, 0);
+            }
+
+            int? version = request.GetApiVersion();
+            if (!version.HasValue || version == 0 || version > 2)
+            {
+                ex = ValidationErrorCodes.InvalidPropertyValue.ValidationErrorCodesToMessage(
+                        request, 
+                        HttpStatusCode.BadRequest,
+                        string.Format("Unsupported value for {0}", "x-myobapi-version"), 
+                        errorSeverity: Severity.Error);
+
+                throw new HttpResponseException(ex);
+            }
+
+            return new ControllerIdentification(controllerIdentifier, version);
+        }
+    }
+}
