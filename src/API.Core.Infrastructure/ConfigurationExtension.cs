@@ -1,5 +1,4 @@
 using System;
-using System.IdentityModel.Policy;
 using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Formatting;
@@ -16,7 +15,6 @@ using Autofac.Core;
 using Autofac.Integration.WebApi;
 using VALNEVIK.AccountRight.API.Core.Configuration;
 using VALNEVIK.AccountRight.API.Core.Controllers;
-using VALNEVIK.AccountRight.API.Core.Domain.Extensions;
 using VALNEVIK.AccountRight.API.Core.DomainMgmt;
 using VALNEVIK.AccountRight.API.Core.DiscoveryModules;
 using VALNEVIK.AccountRight.API.Core.Filters;
@@ -106,7 +104,7 @@ namespace VALNEVIK.AccountRight.API.Core
             config.Formatters.Add(new HtmlFormatter());
             config.Formatters.Add(new PdfMediaTypeFormatter());
 
-            config.Services.Replace(typeof(ITraceWriter), container.Resolve<ITraceWriter>());
+            config.Services.Replace(typeof(System.Web.Http.Tracing.ITraceWriter), container.Resolve<System.Web.Http.Tracing.ITraceWriter>());
 
             /* We need to configure the Default IHttpControllerSelector to enable hybrid versioing with the
              * ValnevikVersionHeader */

@@ -71,7 +71,7 @@ namespace VALNEVIK.AccountRight.API.Core
                         request, 
                         HttpStatusCode.BadRequest,
                         string.Format("Unsupported value for {0}", "x-myobapi-version"), 
-                        errorSeverity: Severity.Error);
+                        severity: Severity.Error);
 
                 throw new HttpResponseException(ex);
             }

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
 using VALNEVIK.AccountRight.API.Core.Base;
-using VALNEVIK.AccountRight.API.Core.Base.Json;
 using VALNEVIK.AccountRight.API.Core.DomainMgmt;
 using VALNEVIK.AccountRight.API.Core.Domain;
 using VALNEVIK.AccountRight.API.Core.Domain.Exceptions;
@@ -172,7 +171,7 @@ namespace VALNEVIK.AccountRight.API.Core.Controllers.Version2
 
                         if (generateUris)
                         {
-                            UpdateResponseUris(entity.Items);
+                            foreach (var item in entity.Items) UpdateResponseUris(item);
                         }
 
                         return entity;

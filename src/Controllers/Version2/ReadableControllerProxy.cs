@@ -185,6 +185,25 @@ namespace VALNEVIK.AccountRight.API.Core.Controllers.Version2
         {
             return new Uri(UrlHelper.RewriteUrlLink(RequestContext, routeName, new { lprefix = lPrefix, controller = controllerName, lid = identifier }, RequestContext.ConnectionContext.Maybe(c=>c.DataCentreLocationCode,null)));
         }
+
+        protected T HandleUnexpectedException<T>(Func<T> makeCall)
+        {
+            return makeCall.HandleUnexpectedException();
+        }
+
+        protected void UpdateAllEntityUris(TEntity entity)
+        {
+            entity.Uri = GetEntityUri(entity);
+            EntityUriHelper.UpdateBaseLinkUri(entity, RequestContext, UrlHelper, RequestContext.ConnectionContext.Maybe(c => c.DataCentreLocationCode));
+            UpdateOtherUris(entity, UrlHelper.Request);
+        }
+
+        protected Uri GetEntityUri(TEntity entity)
+        {
+            var detail = EntityUriHelper.GetResourceRouteDetails(entity.GetType());
+            var controllerName = detail.ControllerName ?? (string)UrlHelper.Request.GetRouteData().Values["controller"];
+            return new Uri(UrlHelper.RewriteUrlLink(RequestContext, detail.RouteName, new { prefix = detail.Prefix, controller = controllerName, id = entity.UID.ToString() }, RequestContext.ConnectionContext.Maybe(c => c.DataCentreLocationCode, null)));
+        }
         #endregion
     }
 }

@@ -30,7 +30,7 @@ namespace VALNEVIK.AccountRight.API.Core.Controllers.Version1
 
             using (var companyFile = CreateCompanyFileInstance())
             {
-                var entity = DeserializeEntity(serializedEntity, entityFormat);
+                var entity = DeserializeEntity<TEntity>(serializedEntity, entityFormat);
                 ValidateEntity(entity, operationContext.HttpMethod);
 
                 TEntity savedEntity;

@@ -8,7 +8,7 @@ namespace VALNEVIK.AccountRight.API.Core.Controllers.Version1
     using VALNEVIK.AccountRight.API.Core.Interfaces;
     using VALNEVIK.AccountRight.API.Core.Interfaces.DTOs;
 
-    public abstract class ReadableBaseController<TEntity> : Version2.ReadableBaseController<TEntity, ReadableControllerProxy<TEntity>>
+    public abstract class ReadableBaseController<TEntity> : ReadableBaseController<TEntity, ReadableControllerProxy<TEntity>>
         where TEntity : class, IEntity<string>, IUriEntity
     {
         [ExcludeFromCoverage("Null Implementation")]
@@ -21,7 +21,7 @@ namespace VALNEVIK.AccountRight.API.Core.Controllers.Version1
             IApiConfiguration configuration,
             IApiRequestContext requestContext,
             IHuxleyDomainManager huxleyDomainManager)
-            : base(configuration, requestContext, huxleyDomainManager, null)
+            : base(configuration, requestContext, huxleyDomainManager)
         {
         }
     }

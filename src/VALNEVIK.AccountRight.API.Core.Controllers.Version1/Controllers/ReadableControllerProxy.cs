@@ -9,7 +9,6 @@ namespace VALNEVIK.AccountRight.API.Core.Controllers.Version1
 
     using VALNEVIK.AccountRight.API.Core.Configuration;
     using VALNEVIK.AccountRight.API.Core.Controllers.Version2;
-    using VALNEVIK.AccountRight.API.Core.Domain.AccessControl;
     using VALNEVIK.AccountRight.API.Core.Domain.Exceptions;
     using VALNEVIK.AccountRight.API.Core.Interfaces;
     using VALNEVIK.AccountRight.API.Core.Interfaces.DTOs;

@@ -1,3 +1,5 @@
+using VALNEVIK.AccountRight.API.Core.Base;
+
 namespace VALNEVIK.AccountRight.API.Core.Controllers.Version1
 {
     using System;

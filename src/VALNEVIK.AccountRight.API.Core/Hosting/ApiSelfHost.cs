@@ -1,5 +1,4 @@
 using VALNEVIK.AccountRight.API.Core.Hosting;
-using VALNEVIK.AccountRight.API.Core.Logging;
 using System;
 using System.ServiceModel;
 using System.Threading;

@@ -111,7 +111,7 @@ namespace VALNEVIK.AccountRight.API.Core.Security
             if (TryAuthenticateUsingCachedData(apiRequestContext, cacheKey, request)) return true;
             SafeRemoveCacheItem(cacheKey);
 
-            var connectionContext = CompanyFilesRepository.CreateAndValidate(companyFileId, myDotUserId);
+            var connectionContext = CompanyFilesRepository.CreateAndValidate(companyFileId, null, null, myDotUserId);
             if (connectionContext == null)
             {
                 LogWriter.LogInformation(FormatLogMessage("CompanyFileConnectionContext could not be created.", myDotUserId, companyFileId, myDotUsername));

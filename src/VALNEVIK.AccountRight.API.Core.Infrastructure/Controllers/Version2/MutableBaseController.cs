@@ -101,4 +101,22 @@ namespace VALNEVIK.AccountRight.API.Core.Controllers.Version2
         }
         #endregion
     }
+
+    /// <summary>
+    /// Provides a VALNEVIK.AccountRight.API.Core.Controllers.Version2.MutableControllerProxy`1 service through a REST based Web API controller
+    /// </summary>
+    /// <typeparam name="TEntity">The entity type to manage</typeparam>
+    public class MutableBaseController<TEntity> : MutableBaseController<TEntity, MutableControllerProxy<TEntity>>
+        where TEntity : class, IUriEntity, IEntityUid
+    {
+        [ExcludeFromCoverage("Null Implementation")]
+        protected MutableBaseController(SerializationInfo info, StreamingContext context) : base(info, context)
+        {
+        }
+
+        public MutableBaseController(IApiConfiguration configuration, IApiRequestContext requestContext, IHuxleyDomainManager huxleyDomainManager, IApiRequestLogWriter requestLogWriter)
+            : base(configuration, requestContext, huxleyDomainManager, requestLogWriter)
+        {
+        }
+    }
 }

@@ -65,7 +65,7 @@ namespace VALNEVIK.AccountRight.API.Core.Controllers.Version2
         {
             RequestLogWriter = requestLogWriter;
             ApiConfiguration = configuration;
-            Proxy = huxleyDomainManager.OperationProxyAndUnwrap<TProxy, TRequest, TResponse>(requestContext);
+            Proxy = (IOperationControllerProxy)huxleyDomainManager.OperationProxyAndUnwrap<TProxy, TRequest, TResponse>(requestContext);
         }
 
         /// <summary>

@@ -9,7 +9,6 @@ using VALNEVIK.AccountRight.API.Core.Base;
 using VALNEVIK.AccountRight.API.Core.DomainMgmt;
 using VALNEVIK.AccountRight.API.Core.Extensions;
 using VALNEVIK.AccountRight.API.Core.Interfaces.DTOs;
-using VALNEVIK.AccountRight.API.Core.Reflection.Extensions;
 
 #endregion
 

@@ -13,7 +13,6 @@ using System.Web.Http.Filters;
 using VALNEVIK.AccountRight.API.Core.Base;
 using VALNEVIK.AccountRight.API.Core.Domain.Exceptions;
 using VALNEVIK.AccountRight.API.Core.Domain.Validation;
-using VALNEVIK.AccountRight.API.Core.Domain.Enumerations;
 using VALNEVIK.AccountRight.API.Core.DomainMgmt;
 using VALNEVIK.AccountRight.API.Core.Extensions;
 using VALNEVIK.AccountRight.API.Core.Utilities.Extensions;
@@ -53,6 +52,34 @@ namespace VALNEVIK.AccountRight.API.Core.Filters
         /// Exceptions to HttpStatusCode mappings.
         /// </summary>
         public IDictionary<Type, HttpStatusCode> Mappings { get; private set; }
+
+        /// <summary>
+        /// Turns the exception of an action into the response of its handler and marks it as handled.
+        /// </summary>
+        public override void OnException(HttpActionExecutedContext actionExecutedContext)
+        {
+            var exception = actionExecutedContext.Exception;
+
+            if (exception is CompanyFileVersionNoLongerSupportedException) HandleCompanyFileNoLongerSupportedException((CompanyFileVersionNoLongerSupportedException)exception, actionExecutedContext);
+            else if (exception is ServerTemporarilyUnavailableException) HandleServerTemporarilyUnavailableException(actionExecutedContext);
+            else if (exception is InternalServerErrorException) HandleInternalServerErrorException(actionExecutedContext);
+            else if (exception is IDataChangedConflictException) HandleDataChangedConflictException(actionExecutedContext);
+            else if (exception is SqlException) HandleSqlException(actionExecutedContext);
+            else if (exception is AccountRightNotInstalledException) HandleAccountRightNotInstalledException(actionExecutedContext);
+            else if (exception is ResourceNotSupportedException) HandleResourceNotSupportedException(actionExecutedContext);
+            else if (exception is ResourceNotFoundException) HandleResourceNotFoundException(actionExecutedContext);
+            else if (exception is SecurityException) HandleForbiddenException(actionExecutedContext);
+            else if (exception is FormatException) HandleFormatException(actionExecutedContext);
+            else if (exception is Microsoft.Data.OData.ODataException) HandleODataException(actionExecutedContext);
+            else if (exception is AggregateException) HandleAggregateException(actionExecutedContext);
+            else if (exception is DataContractValidationException) HandleDataContractValidationException(actionExecutedContext);
+            else if (exception is Base.ValidationException) HandleBaseValidationException(actionExecutedContext);
+            else if (exception is IValidationException) HandleValidationException(actionExecutedContext);
+            else if (Mappings.ContainsKey(exception.GetType())) HandleKnownException(actionExecutedContext, exception);
+            else HandleUnexpectedException(actionExecutedContext, exception);
+
+            AddExceptionHandledHeader(actionExecutedContext.Response);
+        }
 
         private static void HandleCompanyFileNoLongerSupportedException(CompanyFileVersionNoLongerSupportedException exception, HttpActionExecutedContext actionExecutedContext)
         {

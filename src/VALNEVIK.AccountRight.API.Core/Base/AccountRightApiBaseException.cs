@@ -1,0 +1,27 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace VALNEVIK.AccountRight.API.Core.Base
+{
+    /// <summary>
+    /// Base of the exceptions the API raises itself; they pass through ProxyExtensions.HandleUnexpectedException unwrapped.
+    /// </summary>
+    [Serializable]
+    public class AccountRightApiBaseException : Exception
+    {
+        public AccountRightApiBaseException(string message)
+            : base(message)
+        {
+        }
+
+        public AccountRightApiBaseException(string message, Exception innerException)
+            : base(message, innerException)
+        {
+        }
+
+        protected AccountRightApiBaseException(SerializationInfo info, StreamingContext context)
+            : base(info, context)
+        {
+        }
+    }
+}

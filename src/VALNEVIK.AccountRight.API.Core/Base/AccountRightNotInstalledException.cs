@@ -1,0 +1,22 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace VALNEVIK.AccountRight.API.Core.Base
+{
+    /// <summary>
+    /// No AccountRight installation serves the product version of the company file (answered with 501).
+    /// </summary>
+    [Serializable]
+    public class AccountRightNotInstalledException : AccountRightApiBaseException
+    {
+        public AccountRightNotInstalledException()
+            : base("The version of AccountRight required by this company file is not installed on this server.")
+        {
+        }
+
+        protected AccountRightNotInstalledException(SerializationInfo info, StreamingContext context)
+            : base(info, context)
+        {
+        }
+    }
+}

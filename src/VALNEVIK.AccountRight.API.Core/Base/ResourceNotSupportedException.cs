@@ -1,0 +1,29 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace VALNEVIK.AccountRight.API.Core.Base
+{
+    /// <summary>
+    /// The requested resource is not available for the product version of the company file.
+    /// </summary>
+    [Serializable]
+    public class ResourceNotSupportedException : AccountRightApiBaseException
+    {
+        private const string DefaultMessage = "The requested resource is not supported by this company file's version of AccountRight.";
+
+        public ResourceNotSupportedException()
+            : base(DefaultMessage)
+        {
+        }
+
+        public ResourceNotSupportedException(Exception inner)
+            : base(DefaultMessage, inner)
+        {
+        }
+
+        protected ResourceNotSupportedException(SerializationInfo info, StreamingContext context)
+            : base(info, context)
+        {
+        }
+    }
+}

@@ -1,0 +1,22 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace VALNEVIK.AccountRight.API.Core.Base
+{
+    /// <summary>
+    /// The company file's server cannot be reached for the moment (answered with 503).
+    /// </summary>
+    [Serializable]
+    public class ServerTemporarilyUnavailableException : AccountRightApiBaseException
+    {
+        public ServerTemporarilyUnavailableException(Exception inner)
+            : base("The server is temporarily unavailable, please try again later.", inner)
+        {
+        }
+
+        protected ServerTemporarilyUnavailableException(SerializationInfo info, StreamingContext context)
+            : base(info, context)
+        {
+        }
+    }
+}

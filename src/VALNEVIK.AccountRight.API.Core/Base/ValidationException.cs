@@ -1,0 +1,44 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.Serialization;
+using System.Security.Permissions;
+
+namespace VALNEVIK.AccountRight.API.Core.Base
+{
+    /// <summary>
+    /// Thrown when a request fails validation; answered with 400 and the errors of its results.
+    /// </summary>
+    [Serializable]
+    public class ValidationException : Exception
+    {
+        private const string ValidationResultsKey = "ValidationResults";
+
+        public ValidationException(IEnumerable<ValidationResult> validationResults)
+            : base(CreateMessage(validationResults))
+        {
+            ValidationResults = (validationResults ?? Enumerable.Empty<ValidationResult>()).ToArray();
+        }
+
+        protected ValidationException(SerializationInfo info, StreamingContext context)
+            : base(info, context)
+        {
+            ValidationResults = (ValidationResult[])info.GetValue(ValidationResultsKey, typeof(ValidationResult[]));
+        }
+
+        public IEnumerable<ValidationResult> ValidationResults { get; private set; }
+
+        [SecurityPermission(SecurityAction.Demand, SerializationFormatter = true)]
+        public override void GetObjectData(SerializationInfo info, StreamingContext context)
+        {
+            base.GetObjectData(info, context);
+            info.AddValue(ValidationResultsKey, ValidationResults.ToArray(), typeof(ValidationResult[]));
+        }
+
+        private static string CreateMessage(IEnumerable<ValidationResult> validationResults)
+        {
+            var messages = (validationResults ?? Enumerable.Empty<ValidationResult>()).Select(result => result.Error.Message).Where(message => !string.IsNullOrEmpty(message));
+            return "Validation failed: " + string.Join("; ", messages);
+        }
+    }
+}

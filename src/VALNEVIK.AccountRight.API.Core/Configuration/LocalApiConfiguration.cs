@@ -1,0 +1,126 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Configuration;
+using System.Globalization;
+
+namespace VALNEVIK.AccountRight.API.Core.Configuration
+{
+    /// <summary>
+    /// <see cref="IApiConfiguration"/> read from the appSettings of the program's configuration file.
+    /// A missing or empty key gives the default of its setting.
+    /// </summary>
+    public class LocalApiConfiguration : IApiConfiguration
+    {
+        private const string HomeNameKey = "HomeName";
+        private const string HttpsOnlyKey = "HttpsOnly";
+        private const string PublicAddressServerKey = "PublicAddressServer";
+        private const string PublicAddressPortKey = "PublicAddressPort";
+        private const string InternalAddressServerKey = "InternalAddressServer";
+        private const string DataCentreMapKey = "DataCentreMap";
+        private const string DataCentreInternalMapKey = "DataCentreInternalMap";
+
+        private const string DefaultHomeName = "AccountRight";
+
+        public LocalApiConfiguration()
+            : this(ConfigurationManager.AppSettings)
+        {
+        }
+
+        public LocalApiConfiguration(NameValueCollection appSettings)
+        {
+            HomeName = ReadString(appSettings, HomeNameKey, DefaultHomeName).Trim('/');
+            HttpsOnly = ReadBoolean(appSettings, HttpsOnlyKey, false);
+            PublicAddressServer = ReadString(appSettings, PublicAddressServerKey, string.Empty);
+            PublicAddressPort = ReadPort(appSettings, PublicAddressPortKey, 0);
+            InternalAddressServer = ReadString(appSettings, InternalAddressServerKey, string.Empty);
+            DataCentreMap = ReadMap(appSettings, DataCentreMapKey);
+            DataCentreInternalMap = ReadMap(appSettings, DataCentreInternalMapKey);
+        }
+
+        public string HomeName { get; private set; }
+
+        public bool HttpsOnly { get; private set; }
+
+        public string PublicAddressServer { get; private set; }
+
+        public int PublicAddressPort { get; private set; }
+
+        public string InternalAddressServer { get; private set; }
+
+        public IDictionary<string, string> DataCentreMap { get; private set; }
+
+        public IDictionary<string, string> DataCentreInternalMap { get; private set; }
+
+        private static string ReadString(NameValueCollection appSettings, string key, string defaultValue)
+        {
+            var value = appSettings[key];
+            return string.IsNullOrWhiteSpace(value) ? defaultValue : value.Trim();
+        }
+
+        private static bool ReadBoolean(NameValueCollection appSettings, string key, bool defaultValue)
+        {
+            var value = ReadString(appSettings, key, null);
+            if (value == null)
+            {
+                return defaultValue;
+            }
+
+            bool result;
+            if (!bool.TryParse(value, out result))
+            {
+                throw new ConfigurationErrorsException(string.Format("appSettings '{0}' must be true or false, not '{1}'.", key, value));
+            }
+
+            return result;
+        }
+
+        private static int ReadPort(NameValueCollection appSettings, string key, int defaultValue)
+        {
+            var value = ReadString(appSettings, key, null);
+            if (value == null)
+            {
+                return defaultValue;
+            }
+
+            int result;
+            if (!int.TryParse(value, NumberStyles.None, CultureInfo.InvariantCulture, out result) || result > 65535)
+            {
+                throw new ConfigurationErrorsException(string.Format("appSettings '{0}' must be a port number (0 to 65535), not '{1}'.", key, value));
+            }
+
+            return result;
+        }
+
+        /// <summary>
+        /// Reads a map written "code=host;code=host" (codes compared without case).
+        /// </summary>
+        private static IDictionary<string, string> ReadMap(NameValueCollection appSettings, string key)
+        {
+            var map = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+            var value = ReadString(appSettings, key, null);
+            if (value == null)
+            {
+                return map;
+            }
+
+            foreach (var entry in value.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                if (string.IsNullOrWhiteSpace(entry))
+                {
+                    continue;
+                }
+
+                var pieces = entry.Split(new[] { '=' }, 2);
+                if (pieces.Length != 2 || string.IsNullOrWhiteSpace(pieces[0]) || string.IsNullOrWhiteSpace(pieces[1]))
+                {
+                    throw new ConfigurationErrorsException(string.Format("appSettings '{0}' must be written 'code=host;code=host', '{1}' is not.", key, entry.Trim()));
+                }
+
+                map[pieces[0].Trim()] = pieces[1].Trim();
+            }
+
+            return map;
+        }
+    }
+}

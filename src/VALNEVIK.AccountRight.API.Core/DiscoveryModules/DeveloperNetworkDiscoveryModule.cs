@@ -1,0 +1,27 @@
+using Autofac;
+using VALNEVIK.AccountRight.API.Core.DiscoveryHelpers;
+using VALNEVIK.AccountRight.API.Core.Hosting;
+using VALNEVIK.AccountRight.API.Core.Library;
+
+namespace VALNEVIK.AccountRight.API.Core.DiscoveryModules
+{
+    /// <summary>
+    /// As <see cref="NetworkDiscoveryModule"/>, with the adapters taken from the program's own build.
+    /// </summary>
+    public class DeveloperNetworkDiscoveryModule : NetworkDiscoveryModule
+    {
+        protected override void RegisterDiscoveryHelper(ContainerBuilder builder)
+        {
+            builder.RegisterType<LocalAdapterDiscoveryRegistryHelper>()
+                .As<ILocalAdapterDiscoveryRegistryHelper>();
+
+            builder.RegisterType<DeveloperAdapterDiscoveryHelper>()
+                .As<IDiscoveryHelper>();
+
+            builder.RegisterType<LibraryLocationMonitor>()
+                .As<ILibraryLocationMonitor>();
+
+            builder.RegisterInstance(new ApiRequestContextFactory(InstallationContext.DevelopmentNetworkMode)).As<IApiRequestContextFactory>().SingleInstance();
+        }
+    }
+}

@@ -1,0 +1,49 @@
+using System.Configuration;
+using Autofac;
+using VALNEVIK.AccountRight.API.CompanyFileManager;
+using VALNEVIK.AccountRight.API.Core.DiscoveryHelpers;
+using VALNEVIK.AccountRight.API.Core.Hosting;
+using VALNEVIK.AccountRight.API.Core.Interfaces.DTOs;
+using VALNEVIK.AccountRight.API.Core.Library;
+using VALNEVIK.Huxley.Library.API;
+
+namespace VALNEVIK.AccountRight.API.Core.DiscoveryModules
+{
+    /// <summary>
+    /// Registrations of an API installed beside an AccountRight Server: those of a local installation, with the
+    /// company files served by the library service over the folder of the "NetworkLibraryPath" setting.
+    /// </summary>
+    public class NetworkDiscoveryModule : LocalDiscoveryModule
+    {
+        private const string NetworkLibraryPathKey = "NetworkLibraryPath";
+
+        protected override void Load(ContainerBuilder builder)
+        {
+            base.Load(builder);
+
+            var libraryPath = ConfigurationManager.AppSettings[NetworkLibraryPathKey];
+            if (string.IsNullOrWhiteSpace(libraryPath))
+            {
+                throw new ConfigurationErrorsException(
+                    string.Format("The '{0}' setting (the folder of the network library) is not provided in the configuration file", NetworkLibraryPathKey));
+            }
+
+            builder.RegisterInstance(new LibraryService(libraryPath)).As<ILibraryService>();
+            builder.RegisterType<CompanyFileRepositoryLibraryService>().As<ICompanyFileRepository>();
+        }
+
+        protected override void RegisterDiscoveryHelper(ContainerBuilder builder)
+        {
+            builder.RegisterType<LocalAdapterDiscoveryRegistryHelper>()
+                .As<ILocalAdapterDiscoveryRegistryHelper>();
+
+            builder.RegisterType<LocalAdapterDiscoveryHelper>()
+                .As<IDiscoveryHelper>();
+
+            builder.RegisterType<LibraryLocationMonitor>()
+                .As<ILibraryLocationMonitor>();
+
+            builder.RegisterInstance(new ApiRequestContextFactory(InstallationContext.Network)).As<IApiRequestContextFactory>().SingleInstance();
+        }
+    }
+}

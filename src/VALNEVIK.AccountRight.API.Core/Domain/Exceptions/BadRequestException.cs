@@ -1,0 +1,79 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.Serialization;
+using System.Security.Permissions;
+using VALNEVIK.AccountRight.API.Core.Base;
+using VALNEVIK.AccountRight.API.Core.Interfaces;
+
+namespace VALNEVIK.AccountRight.API.Core.Domain.Exceptions
+{
+    /// <summary>
+    /// Thrown when the parameters of a request can't be served; answered with 400 and one error naming
+    /// the <see cref="ErrorCode"/> and the parameters concerned.
+    /// </summary>
+    [Serializable]
+    public class BadRequestException : AccountRightApiBaseException, IValidationException
+    {
+        private const string ErrorCodeKey = "ErrorCode";
+        private const string ParamNamesKey = "ParamNames";
+
+        public BadRequestException(int errorCode)
+            : base(string.Format("Bad request: {0}.", (GenericBadRequestErrorCode)errorCode))
+        {
+            ErrorCode = (GenericBadRequestErrorCode)errorCode;
+        }
+
+        protected BadRequestException(SerializationInfo info, StreamingContext context)
+            : base(info, context)
+        {
+            ErrorCode = (GenericBadRequestErrorCode)info.GetInt32(ErrorCodeKey);
+            paramNames = (string[])info.GetValue(ParamNamesKey, typeof(string[]));
+        }
+
+        public GenericBadRequestErrorCode ErrorCode { get; private set; }
+
+        /// <summary>
+        /// The names of the request parameters concerned.
+        /// </summary>
+        public string[] paramNames { get; set; }
+
+        public IEnumerable<IValidationResult> ValidationResults
+        {
+            get
+            {
+                var names = string.Join(", ", paramNames ?? new string[0]);
+                var error = Error.CreateError((int)ErrorCode, ErrorCode.ToString(), GetMessage(ErrorCode, names), names);
+                return new IValidationResult[] { new BadRequestResult(error) };
+            }
+        }
+
+        [SecurityPermission(SecurityAction.Demand, SerializationFormatter = true)]
+        public override void GetObjectData(SerializationInfo info, StreamingContext context)
+        {
+            base.GetObjectData(info, context);
+            info.AddValue(ErrorCodeKey, (int)ErrorCode);
+            info.AddValue(ParamNamesKey, paramNames, typeof(string[]));
+        }
+
+        private static string GetMessage(GenericBadRequestErrorCode errorCode, string names)
+        {
+            switch (errorCode)
+            {
+                case GenericBadRequestErrorCode.MissingValueForKey:
+                    return string.Format("A value is required for {0}", names);
+                default:
+                    return "The request can't be processed with the given parameters";
+            }
+        }
+
+        private class BadRequestResult : IValidationResult
+        {
+            public BadRequestResult(Error error)
+            {
+                Error = error;
+            }
+
+            public Error Error { get; private set; }
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using System;
+using System.Runtime.Serialization;
+using VALNEVIK.AccountRight.API.Core.Base;
+
+namespace VALNEVIK.AccountRight.API.Core.Domain.Exceptions
+{
+    /// <summary>
+    /// Thrown when the repository returns another entity than the one asked for by its UID.
+    /// </summary>
+    [Serializable]
+    public class ExpectedEntityNotRetrievedException : AccountRightApiBaseException
+    {
+        public ExpectedEntityNotRetrievedException()
+            : base("The entity retrieved is not the one requested.")
+        {
+        }
+
+        protected ExpectedEntityNotRetrievedException(SerializationInfo info, StreamingContext context)
+            : base(info, context)
+        {
+        }
+    }
+}

@@ -1,0 +1,47 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations;
+using System.Linq;
+using System.Runtime.Serialization;
+using System.Security.Permissions;
+
+namespace VALNEVIK.AccountRight.API.Core.Domain.Validation
+{
+    /// <summary>
+    /// Thrown when an entity or request breaks the rules of its data contract; answered with 400 and one error per result.
+    /// </summary>
+    [Serializable]
+    public class DataContractValidationException : Exception
+    {
+        private const string ErrorMessagesKey = "ErrorMessages";
+        private const string MemberNamesKey = "MemberNames";
+
+        public DataContractValidationException(IEnumerable<ValidationResult> validationResults)
+            : base("The data contract validation failed.")
+        {
+            ValidationResults = (validationResults ?? Enumerable.Empty<ValidationResult>()).ToList();
+        }
+
+        protected DataContractValidationException(SerializationInfo info, StreamingContext context)
+            : base(info, context)
+        {
+            // DataAnnotations results are not serialisable: they travel as their messages and member names.
+            var errorMessages = (string[])info.GetValue(ErrorMessagesKey, typeof(string[]));
+            var memberNames = (string[][])info.GetValue(MemberNamesKey, typeof(string[][]));
+
+            ValidationResults = errorMessages
+                .Select((message, i) => new ValidationResult(message, memberNames[i]))
+                .ToList();
+        }
+
+        public IEnumerable<ValidationResult> ValidationResults { get; private set; }
+
+        [SecurityPermission(SecurityAction.Demand, SerializationFormatter = true)]
+        public override void GetObjectData(SerializationInfo info, StreamingContext context)
+        {
+            base.GetObjectData(info, context);
+            info.AddValue(ErrorMessagesKey, ValidationResults.Select(r => r.ErrorMessage).ToArray(), typeof(string[]));
+            info.AddValue(MemberNamesKey, ValidationResults.Select(r => r.MemberNames.ToArray()).ToArray(), typeof(string[][]));
+        }
+    }
+}

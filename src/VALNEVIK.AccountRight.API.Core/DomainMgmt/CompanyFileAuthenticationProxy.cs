@@ -1,0 +1,71 @@
+using System;
+using System.Security.Authentication;
+using System.Security.Claims;
+using VALNEVIK.AccountRight.API.Core.Extensions;
+using VALNEVIK.AccountRight.API.Core.Interfaces;
+using VALNEVIK.AccountRight.API.Core.Interfaces.DTOs;
+
+namespace VALNEVIK.AccountRight.API.Core.DomainMgmt
+{
+    /// <summary>
+    /// Authenticates a user against a company file inside the AppDomain of the file's product version: the user is
+    /// who the adapter lets open the company file.
+    /// </summary>
+    public class CompanyFileAuthenticationProxy : DisposableMarshalByRefObject, ICompanyFileAuthentication
+    {
+        /// <summary>
+        /// Type of the claim holding the product version of the company file (read by the claims authorisation).
+        /// </summary>
+        private const string ProductVersionClaimType = "productVersion";
+
+        private const string AuthenticationType = "AccountRight";
+
+        public CompanyFileAuthenticationProxy(Func<IApiCompanyFile> createCompanyFile, ILogWriter logWriter)
+        {
+            CreateCompanyFile = createCompanyFile;
+            LogWriter = logWriter;
+        }
+
+        private Func<IApiCompanyFile> CreateCompanyFile { get; set; }
+
+        private ILogWriter LogWriter { get; set; }
+
+        /// <summary>
+        /// Opens the company file with the credentials of the connection context.
+        /// </summary>
+        /// <returns>The principal of the user, or null when the adapter refuses the credentials.</returns>
+        public ClaimsPrincipal Authenticate(CompanyFileConnectionContext connectionContext, out Guid? loginSessionId)
+        {
+            loginSessionId = null;
+
+            Func<ClaimsPrincipal> authenticate = () =>
+            {
+                try
+                {
+                    using (CreateCompanyFile())
+                    {
+                    }
+                }
+                catch (AuthenticationException)
+                {
+                    return null;
+                }
+
+                return CreatePrincipal(connectionContext);
+            };
+
+            return authenticate.HandleUnexpectedException();
+        }
+
+        private static ClaimsPrincipal CreatePrincipal(CompanyFileConnectionContext connectionContext)
+        {
+            var identity = new ClaimsIdentity(new[]
+            {
+                new Claim(ClaimTypes.Name, connectionContext.Username ?? connectionContext.MyDotUserName ?? string.Empty),
+                new Claim(ProductVersionClaimType, connectionContext.ProductVersion ?? string.Empty)
+            }, AuthenticationType);
+
+            return new ClaimsPrincipal(identity);
+        }
+    }
+}

@@ -1,0 +1,29 @@
+using System;
+
+namespace VALNEVIK.AccountRight.API.Core.Interfaces
+{
+    /// <summary>
+    /// The AccountRight product versions served by the API; each one is served from its own AppDomain.
+    /// See <see cref="HuxleDomainTokenExtensions"/> for the product version of each token.
+    /// </summary>
+    [Serializable]
+    public enum HuxleyDomainToken
+    {
+        /// <summary>
+        /// AccountRight 2013.0, served through the Version1 API.
+        /// </summary>
+        V1API = 0,
+        V2019_1,
+        V2019_2,
+        V2020_1,
+        V2020_2,
+        V2021_1,
+        V2021_2,
+        V2022_1,
+        V2022_2,
+        V2023_1,
+        V2023_2,
+        V2024_1,
+        V2024_2
+    }
+}

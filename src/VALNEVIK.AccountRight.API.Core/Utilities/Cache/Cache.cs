@@ -1,0 +1,46 @@
+using System;
+using System.Runtime.Caching;
+
+namespace VALNEVIK.AccountRight.API.Core.Utilities.Cache
+{
+    /// <summary>
+    /// The process-wide in-memory cache of the values of type T.
+    /// </summary>
+    public class Cache<T> : ICache<T>
+    {
+        private static readonly Cache<T> Instance = new Cache<T>();
+
+        private readonly MemoryCache _cache = new MemoryCache("Cache-" + typeof(T).Name);
+
+        private Cache()
+        {
+        }
+
+        public static Cache<T> GetInstance()
+        {
+            return Instance;
+        }
+
+        public T Get(string key)
+        {
+            var value = _cache.Get(key);
+            return value is T ? (T)value : default(T);
+        }
+
+        public void Set(string key, T value, TimeSpan expiry)
+        {
+            if (value == null)
+            {
+                _cache.Remove(key);
+                return;
+            }
+
+            _cache.Set(key, value, DateTimeOffset.UtcNow.Add(expiry));
+        }
+
+        public void Remove(string key)
+        {
+            _cache.Remove(key);
+        }
+    }
+}

@@ -1,0 +1,37 @@
+using System;
+using System.Diagnostics;
+using VALNEVIK.AccountRight.API.Core.Utilities.Extensions;
+
+namespace VALNEVIK.AccountRight.API.Core.Utilities.Diagnostics
+{
+    /// <summary>
+    /// Times the operation run inside its using block and logs "operation took N milliseconds" when disposed.
+    /// </summary>
+    public class StopwatchProfiling : IDisposable
+    {
+        private readonly IApiRequestLogWriter _logWriter;
+        private readonly string _operation;
+        private readonly Stopwatch _stopwatch;
+
+        public StopwatchProfiling(IApiRequestLogWriter logWriter, string operation)
+        {
+            _logWriter = logWriter;
+            _operation = operation;
+            _stopwatch = Stopwatch.StartNew();
+        }
+
+        public void Dispose()
+        {
+            if (!_stopwatch.IsRunning)
+            {
+                return;
+            }
+
+            _stopwatch.Stop();
+            if (_logWriter != null)
+            {
+                _logWriter.LogInformation(string.Format("{0} took {1} milliseconds", _operation, _stopwatch.ElapsedMilliseconds));
+            }
+        }
+    }
+}

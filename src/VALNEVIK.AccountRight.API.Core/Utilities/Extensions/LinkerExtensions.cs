@@ -1,0 +1,62 @@
+using System;
+using System.Linq;
+using System.Web.Http.Routing;
+using VALNEVIK.AccountRight.API.Core.Interfaces.DTOs;
+
+namespace VALNEVIK.AccountRight.API.Core.Utilities.Extensions
+{
+    /// <summary>
+    /// Builds the links returned to clients: the route's link, moved to the public address of the API.
+    /// </summary>
+    public static class LinkerExtensions
+    {
+        /// <summary>
+        /// The link of the named route with the given values (null or empty values are left out),
+        /// rewritten by <see cref="RewriteUri"/>; null when the route cannot make the link.
+        /// </summary>
+        public static string RewriteUrlLink(this UrlHelper url, IApiHostingConfiguration configuration, string routeName, object routeValues, string dataCentreLocationCode)
+        {
+            var values = new HttpRouteValueDictionary(routeValues);
+            foreach (var key in values.Where(v => v.Value == null || Equals(v.Value, string.Empty)).Select(v => v.Key).ToList())
+            {
+                values.Remove(key);
+            }
+
+            var link = url.Link(routeName, values);
+            return link == null ? null : RewriteUri(new Uri(link), configuration, dataCentreLocationCode).AbsoluteUri;
+        }
+
+        /// <summary>
+        /// The uri with the host of the company file's data centre (else the public address server) and the
+        /// public address port, when the configuration names them.
+        /// </summary>
+        public static Uri RewriteUri(Uri uri, IApiHostingConfiguration configuration, string dataCentreLocationCode)
+        {
+            if (uri == null || configuration == null)
+            {
+                return uri;
+            }
+
+            string server;
+            if (string.IsNullOrEmpty(dataCentreLocationCode)
+                || configuration.DataCentreMap == null
+                || !configuration.DataCentreMap.TryGetValue(dataCentreLocationCode, out server))
+            {
+                server = configuration.PublicAddressServer;
+            }
+
+            var builder = new UriBuilder(uri);
+            if (!string.IsNullOrEmpty(server))
+            {
+                builder.Host = server;
+            }
+
+            if (configuration.PublicAddressPort > 0)
+            {
+                builder.Port = configuration.PublicAddressPort;
+            }
+
+            return builder.Uri;
+        }
+    }
+}

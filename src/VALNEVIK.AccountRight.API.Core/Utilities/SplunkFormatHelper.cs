@@ -1,0 +1,39 @@
+using System.Collections.Generic;
+using System.Net.Http;
+using System.Text.RegularExpressions;
+
+namespace VALNEVIK.AccountRight.API.Core.Utilities
+{
+    /// <summary>
+    /// Writes log entries as "Name=Value" pairs separated by ';', the form the log indexer reads.
+    /// </summary>
+    public static class SplunkFormatHelper
+    {
+        private static readonly Regex PasswordParameter = new Regex(@"(?<=[?&]password=)[^&#]*", RegexOptions.IgnoreCase);
+
+        public static string Serialize(HttpRequestMessage request, string stage, string clientIp)
+        {
+            return Format(
+                "Stage", stage,
+                "RequestId", request.GetCorrelationId(),
+                "Method", request.Method,
+                "Uri", request.RequestUri,
+                "ClientIp", clientIp);
+        }
+
+        /// <summary>
+        /// Joins names and values given in turn; a password in the query string of a value is masked.
+        /// </summary>
+        internal static string Format(params object[] namesAndValues)
+        {
+            var pairs = new List<string>();
+            for (var i = 0; i + 1 < namesAndValues.Length; i += 2)
+            {
+                var value = namesAndValues[i + 1] == null ? string.Empty : namesAndValues[i + 1].ToString();
+                pairs.Add(namesAndValues[i] + "=" + PasswordParameter.Replace(value, "***"));
+            }
+
+            return string.Join(";", pairs);
+        }
+    }
+}

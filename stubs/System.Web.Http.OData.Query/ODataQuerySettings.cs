@@ -1,0 +1,10 @@
+// Stand-in for ASP.NET Web API OData v5 (Microsoft.AspNet.WebApi.OData, with Microsoft.Data.OData and Microsoft.Data.Edm), which can't be had here: the packages are not served by this NuGet mirror.
+namespace System.Web.Http.OData.Query
+{
+    /// <summary>
+    /// Settings for applying query options. Nested property paths are always null-safe.
+    /// </summary>
+    public class ODataQuerySettings
+    {
+    }
+}

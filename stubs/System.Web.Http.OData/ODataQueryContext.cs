@@ -1,0 +1,41 @@
+// Stand-in for ASP.NET Web API OData v5 (Microsoft.AspNet.WebApi.OData, with Microsoft.Data.OData and Microsoft.Data.Edm), which can't be had here: the packages are not served by this NuGet mirror.
+using System;
+using Microsoft.Data.Edm;
+using System.Web.Http.OData.Builder;
+
+namespace System.Web.Http.OData
+{
+    /// <summary>
+    /// The model and the element type that an OData query applies to.
+    /// </summary>
+    public class ODataQueryContext
+    {
+        public ODataQueryContext(IEdmModel model, Type elementClrType)
+        {
+            if (model == null)
+            {
+                throw new ArgumentNullException("model");
+            }
+
+            if (elementClrType == null)
+            {
+                throw new ArgumentNullException("elementClrType");
+            }
+
+            var conventionModel = model as ConventionEdmModel;
+            if (conventionModel != null && !conventionModel.ContainsType(elementClrType))
+            {
+                throw new ArgumentException(
+                    string.Format("The given model does not contain the type '{0}'.", elementClrType.FullName),
+                    "elementClrType");
+            }
+
+            Model = model;
+            ElementClrType = elementClrType;
+        }
+
+        public IEdmModel Model { get; private set; }
+
+        public Type ElementClrType { get; private set; }
+    }
+}

@@ -1,0 +1,7 @@
+// Stand-in for the AccountRight engine's library assemblies (VALNEVIK.Huxley.*), which can't be had here: they ship only with an AccountRight install.
+namespace VALNEVIK.Huxley.Library.FileMetaData
+{
+    public class FileMetaDataProviderFactory : IFileMetaDataProviderFactory
+    {
+    }
+}

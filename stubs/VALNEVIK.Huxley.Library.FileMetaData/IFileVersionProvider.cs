@@ -1,0 +1,10 @@
+// Stand-in for the AccountRight engine's library assemblies (VALNEVIK.Huxley.*), which can't be had here: they ship only with an AccountRight install.
+namespace VALNEVIK.Huxley.Library.FileMetaData
+{
+    /// <summary>
+    /// Gives the product version of a company file.
+    /// </summary>
+    public interface IFileVersionProvider
+    {
+    }
+}
