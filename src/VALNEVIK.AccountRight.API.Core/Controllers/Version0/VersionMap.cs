@@ -47,7 +47,7 @@ namespace VALNEVIK.AccountRight.API.Core.Controllers.Version0
         /// <summary>
         /// Whether the resource appears in the list of resources of a company file.
         /// </summary>
-        public bool ShowInCompanyFileResourceList { get; set; }
+        public bool ShowInCompanyFileResourceList { get; set; } = true;
 
         /// <summary>
         /// Whether the resource is only listed where user access is managed (left out of the build information).
