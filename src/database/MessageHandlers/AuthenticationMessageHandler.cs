@@ -47,9 +47,7 @@ namespace VALNEVIK.AccountRight.API.Core.MessageHandlers
 
             AuthenticationMethod authMethod = request.GetAuthenticationMethod();
             var componentContext = (IComponentContext)request.GetDependencyScope().GetService(typeof(IComponentContext));
-            _authenticationProvider = componentContext.ResolveKeyed<IAuthenticationProvider>(authMethod);
-
-            return _authenticationProvider;
+            return componentContext.ResolveKeyed<IAuthenticationProvider>(authMethod);
         }
     }
 }
