@@ -25,6 +25,8 @@ namespace VALNEVIK.AccountRight.API.Core.Hosting
             var configuration = new HttpSelfHostConfiguration(installationAddress)
             {
                 MaxReceivedMessageSize = maxReceivedMessageSize,
+                // Mono's listener holds a thread-pool thread for each pending receive: the default (100 per processor) starves the pool.
+                MaxConcurrentRequests = 16,
                 HostNameComparisonMode = hostNameComparisonMode
             };
 
