@@ -1,5 +1,4 @@
 using System;
-using System.Configuration;
 using System.IO;
 using Microsoft.Win32;
 using Xunit;
@@ -9,7 +8,7 @@ namespace VALNEVIK.AccountRight.API.Tests
     /// <summary>
     /// What the AccountRight stand-in's install.sh does, in a registry and a library of this test run's own
     /// (Mono keeps HKLM in the folder named by MONO_REGISTRY_PATH): the sample company files in a library, and the
-    /// adapter's build output registered as the install of version 2019.2; the library is also the Network modes' one.
+    /// adapter's build output registered as the install of version 2019.2.
     /// </summary>
     public class AccountRightInstall
     {
@@ -40,15 +39,6 @@ namespace VALNEVIK.AccountRight.API.Tests
             {
                 server.SetValue("LibraryRoot", LibraryFolder);
             }
-
-            // The same library serves as AccountRight Server's, for the Network installation modes.
-            var testConfiguration = ConfigurationManager.OpenMappedExeConfiguration(
-                new ExeConfigurationFileMap { ExeConfigFilename = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile },
-                ConfigurationUserLevel.None);
-            testConfiguration.AppSettings.Settings.Remove("NetworkLibraryPath");
-            testConfiguration.AppSettings.Settings.Add("NetworkLibraryPath", LibraryFolder);
-            testConfiguration.Save();
-            ConfigurationManager.RefreshSection("appSettings");
         }
 
         public string LibraryFolder { get; private set; }

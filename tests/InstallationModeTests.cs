@@ -3,8 +3,10 @@ using System.Net;
 using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
+using Autofac;
 using Newtonsoft.Json.Linq;
 using VALNEVIK.AccountRight.API.Core.Hosting;
+using VALNEVIK.Huxley.Library.API;
 using Xunit;
 
 namespace VALNEVIK.AccountRight.API.Tests
@@ -15,6 +17,22 @@ namespace VALNEVIK.AccountRight.API.Tests
     [Collection("AccountRight install")]
     public class InstallationModeTests
     {
+        private readonly AccountRightInstall _install;
+
+        public InstallationModeTests(AccountRightInstall install)
+        {
+            _install = install;
+        }
+
+        /// <summary>
+        /// The program configured for a Network mode, with AccountRight Server's library service over the test library.
+        /// </summary>
+        private HttpClient CreateNetworkClient(InstallationContext installationContext)
+        {
+            return ApiServer.CreateClient(installationContext,
+                b => b.RegisterInstance(new LibraryService(_install.LibraryFolder)).As<ILibraryService>());
+        }
+
         private static HttpRequestMessage Get(string uri, string username, string password)
         {
             var request = new HttpRequestMessage(HttpMethod.Get, uri);
@@ -25,7 +43,7 @@ namespace VALNEVIK.AccountRight.API.Tests
         [Fact]
         public async Task Network_mode_serves_the_company_files_of_the_library_service()
         {
-            using (var client = ApiServer.CreateClient(InstallationContext.Network))
+            using (var client = CreateNetworkClient(InstallationContext.Network))
             {
                 var files = JArray.Parse(await client.GetStringAsync(""));
                 Assert.Contains(files, f => (string)f["Id"] == AccountRightInstall.ClearwaterTraders);
@@ -55,7 +73,7 @@ namespace VALNEVIK.AccountRight.API.Tests
         [Fact]
         public async Task Developer_network_mode_serves_the_library_service_with_the_adapter_beside_the_build()
         {
-            using (var client = ApiServer.CreateClient(InstallationContext.DevelopmentNetworkMode))
+            using (var client = CreateNetworkClient(InstallationContext.DevelopmentNetworkMode))
             {
                 var response = await client.SendAsync(Get(AccountRightInstall.HarbourBakery + "/", "Administrator", ""));
 

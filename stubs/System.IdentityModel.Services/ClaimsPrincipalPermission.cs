@@ -34,9 +34,15 @@ namespace System.IdentityModel.Services
             }
         }
 
+        /// <remarks>
+        /// The setting is read from the configuration file itself rather than through ConfigurationManager.AppSettings:
+        /// in an AppDomain other than the default one (a test run's), Mono's System.Web replaces the configuration
+        /// system at its first URL encoding, and AppSettings is empty from then on.
+        /// </remarks>
         private static ClaimsAuthorizationManager CreateAuthorizationManager()
         {
-            var typeName = ConfigurationManager.AppSettings[AuthorizationManagerSettingKey];
+            var setting = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None).AppSettings.Settings[AuthorizationManagerSettingKey];
+            var typeName = setting == null ? null : setting.Value;
             if (string.IsNullOrWhiteSpace(typeName))
             {
                 return new ClaimsAuthorizationManager();

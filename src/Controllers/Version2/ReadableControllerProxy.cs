@@ -76,11 +76,11 @@ namespace VALNEVIK.AccountRight.API.Core.Controllers.Version2
                                 throw new BadRequestException((Int32)GenericBadRequestErrorCode.MissingValueForKey) { paramNames = new[] { RequestConstants.UriParameterTop } };
                             }
 
-                            result = new PageResult<TEntity>(GetEntities(RetryActionOnce(()=> Repository.GetRange(companyFile, top.Value, skip, RequestContext.QueryParameters))), requestUri, RequestContext.InlineCountUriParameter.AsLong());
+                            result = new PageResult<TEntity>(GetEntities(RetryActionOnce(()=> Repository.GetRange(companyFile, top.Value, skip, RequestContext.QueryParameters))), LinkerExtensions.RewriteUri(UrlHelper.Request.GetNextPageLink(RequestContext.InlineCountUriParameter.AsLong() ?? 0), RequestContext, RequestContext.ConnectionContext.Maybe(c => c.DataCentreLocationCode)), RequestContext.InlineCountUriParameter.AsLong());
                         }
                         else
                         {
-                            result = new PageResult<TEntity>(RetryActionOnce(()=> Repository.GetRange(companyFile, RequestContext.QueryParameters, RequestContext.RestrictUnscoped, RequestContext.UserWantsOnlyUnscoped)), requestUri, RequestContext.InlineCountUriParameter.AsLong());
+                            result = new PageResult<TEntity>(RetryActionOnce(()=> Repository.GetRange(companyFile, RequestContext.QueryParameters, RequestContext.RestrictUnscoped, RequestContext.UserWantsOnlyUnscoped)), null, RequestContext.InlineCountUriParameter.AsLong());
                         }
 
                        
@@ -183,7 +183,7 @@ namespace VALNEVIK.AccountRight.API.Core.Controllers.Version2
 
         protected Uri RewriteUrlLink(string routeName,string lPrefix, string identifier, string controllerName)
         {
-            return new Uri(UrlHelper.RewriteUrlLink(RequestContext, routeName, new { lprefix = lPrefix, controller = controllerName, lid = identifier }, RequestContext.ConnectionContext.Maybe(c=>c.DataCentreLocationCode,null)));
+            return new Uri(UrlHelper.RewriteUrlLink(RequestContext, routeName, new { prefix = lPrefix, controller = controllerName, id = identifier }, RequestContext.ConnectionContext.Maybe(c=>c.DataCentreLocationCode,null)));
         }
 
         protected T HandleUnexpectedException<T>(Func<T> makeCall)

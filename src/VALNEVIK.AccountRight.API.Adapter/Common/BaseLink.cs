@@ -7,6 +7,7 @@ namespace VALNEVIK.AccountRight.API.Adapter.Common
     /// Base of the link DTOs that refer to another entity by its UID; the API fills in <see cref="Uri"/>
     /// with the address of the referred entity (see EntityUriHelper.UpdateBaseLinkUri).
     /// </summary>
+    [Serializable]
     [DataContract]
     public class BaseLink
     {

@@ -21,6 +21,12 @@ namespace VALNEVIK.AccountRight.API.Core.DiscoveryModules
         {
             base.Load(builder);
 
+            builder.Register(c => new LibraryService(GetNetworkLibraryPath())).As<ILibraryService>().SingleInstance();
+            builder.RegisterType<CompanyFileRepositoryLibraryService>().As<ICompanyFileRepository>();
+        }
+
+        private static string GetNetworkLibraryPath()
+        {
             var libraryPath = ConfigurationManager.AppSettings[NetworkLibraryPathKey];
             if (string.IsNullOrWhiteSpace(libraryPath))
             {
@@ -28,8 +34,7 @@ namespace VALNEVIK.AccountRight.API.Core.DiscoveryModules
                     string.Format("The '{0}' setting (the folder of the network library) is not provided in the configuration file", NetworkLibraryPathKey));
             }
 
-            builder.RegisterInstance(new LibraryService(libraryPath)).As<ILibraryService>();
-            builder.RegisterType<CompanyFileRepositoryLibraryService>().As<ICompanyFileRepository>();
+            return libraryPath;
         }
 
         protected override void RegisterDiscoveryHelper(ContainerBuilder builder)

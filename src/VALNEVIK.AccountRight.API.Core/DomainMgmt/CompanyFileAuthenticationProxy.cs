@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Security.Authentication;
 using System.Security.Claims;
 using VALNEVIK.AccountRight.API.Core.Extensions;
@@ -40,30 +42,36 @@ namespace VALNEVIK.AccountRight.API.Core.DomainMgmt
 
             Func<ClaimsPrincipal> authenticate = () =>
             {
+                IApiCompanyFile companyFile;
                 try
                 {
-                    using (CreateCompanyFile())
-                    {
-                    }
+                    companyFile = CreateCompanyFile();
                 }
                 catch (AuthenticationException)
                 {
                     return null;
                 }
 
-                return CreatePrincipal(connectionContext);
+                using (companyFile)
+                {
+                    return CreatePrincipal(connectionContext, companyFile.UserRoles);
+                }
             };
 
             return authenticate.HandleUnexpectedException();
         }
 
-        private static ClaimsPrincipal CreatePrincipal(CompanyFileConnectionContext connectionContext)
+        /// <summary>
+        /// The user's name, the product version of the company file and one role claim for each of the user's roles.
+        /// </summary>
+        private static ClaimsPrincipal CreatePrincipal(CompanyFileConnectionContext connectionContext, IEnumerable<string> roles)
         {
             var identity = new ClaimsIdentity(new[]
             {
                 new Claim(ClaimTypes.Name, connectionContext.Username ?? connectionContext.MyDotUserName ?? string.Empty),
                 new Claim(ProductVersionClaimType, connectionContext.ProductVersion ?? string.Empty)
             }, AuthenticationType);
+            identity.AddClaims((roles ?? Enumerable.Empty<string>()).Select(role => new Claim(ClaimTypes.Role, role)));
 
             return new ClaimsPrincipal(identity);
         }

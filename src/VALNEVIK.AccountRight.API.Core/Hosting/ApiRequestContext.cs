@@ -8,13 +8,13 @@ namespace VALNEVIK.AccountRight.API.Core.Hosting
 {
     /// <summary>
     /// The context of one request. It stays in the main AppDomain: the proxies of the version AppDomains read it
-    /// through remoting. The paging and query parameters are those of <see cref="OriginalRequestUri"/>.
+    /// through remoting. The paging and query parameters are those of <see cref="OriginalRequestUri"/>; the inline
+    /// count is reported by the repository that serves the request.
     /// </summary>
     public class ApiRequestContext : MarshalByRefObject, IApiRequestContext
     {
         private const string TopParameterName = "$top";
         private const string SkipParameterName = "$skip";
-        private const string InlineCountParameterName = "$inlinecount";
 
         public ApiRequestContext(InstallationContext installationContext)
         {
@@ -59,14 +59,7 @@ namespace VALNEVIK.AccountRight.API.Core.Hosting
             get { return GetIntParameter(SkipParameterName); }
         }
 
-        public string InlineCountUriParameter
-        {
-            get
-            {
-                string value;
-                return QueryParameters.TryGetValue(InlineCountParameterName, out value) ? value : null;
-            }
-        }
+        public string InlineCountUriParameter { get; set; }
 
         public IDictionary<string, string> QueryParameters
         {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace VALNEVIK.AccountRight.API.Core.Interfaces
 {
@@ -7,5 +8,9 @@ namespace VALNEVIK.AccountRight.API.Core.Interfaces
     /// </summary>
     public interface IApiCompanyFile : IDisposable
     {
+        /// <summary>
+        /// The roles granted to the user who opened the company file (they become the user's role claims).
+        /// </summary>
+        IEnumerable<string> UserRoles { get; }
     }
 }

@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Security.Authentication;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using VALNEVIK.AccountRight.API.Core.Interfaces;
 
 namespace VALNEVIK.AccountRight.API.Adapter
@@ -25,6 +26,11 @@ namespace VALNEVIK.AccountRight.API.Adapter
         public List<CompanyFileUser> Users { get; set; }
 
         /// <summary>
+        /// The records of the example resources, by resource name.
+        /// </summary>
+        public Dictionary<string, JArray> Records { get; set; }
+
+        /// <summary>
         /// The full path of the company file.
         /// </summary>
         [JsonIgnore]
@@ -38,6 +44,12 @@ namespace VALNEVIK.AccountRight.API.Adapter
 
         [JsonIgnore]
         public bool IsOpen { get; private set; }
+
+        [JsonIgnore]
+        public IEnumerable<string> UserRoles
+        {
+            get { return CurrentUser == null ? Enumerable.Empty<string>() : CurrentUser.Roles ?? Enumerable.Empty<string>(); }
+        }
 
         /// <summary>
         /// Reads the company file at <paramref name="path"/> and signs the user in.
@@ -60,6 +72,16 @@ namespace VALNEVIK.AccountRight.API.Adapter
             companyFile.CurrentUser = companyFile.FindUser(username, password);
             companyFile.IsOpen = true;
             return companyFile;
+        }
+
+        /// <summary>
+        /// Writes <see cref="Records"/> back to the company file; its other contents are kept as they are.
+        /// </summary>
+        public void Save()
+        {
+            var file = JObject.Parse(File.ReadAllText(FilePath));
+            file["Records"] = JObject.FromObject(Records ?? new Dictionary<string, JArray>());
+            File.WriteAllText(FilePath, file.ToString());
         }
 
         public void Dispose()

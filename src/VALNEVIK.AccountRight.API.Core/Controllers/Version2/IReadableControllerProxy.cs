@@ -14,8 +14,10 @@ namespace VALNEVIK.AccountRight.API.Core.Controllers.Version2
         string GetRange(Uri requestUri, bool isPaged, bool generateUris, EntityFormat entityFormat);
 
         /// <summary>
-        /// Returns the entity with the given id, serialised, and when it was last modified.
+        /// Returns the entity with the given id, serialised, and when it was last modified (<see cref="DateTime.MinValue"/>
+        /// when unknown). Controllers call it through <see cref="ReadableControllerProxyExtensions.Get"/>: a Nullable
+        /// out parameter comes back empty from Mono's cross-AppDomain calls.
         /// </summary>
-        string Get(Uri requestUri, string id, bool generateUris, EntityFormat entityFormat, out DateTime? lastModified);
+        string GetWithLastModified(Uri requestUri, string id, bool generateUris, EntityFormat entityFormat, out DateTime lastModified);
     }
 }

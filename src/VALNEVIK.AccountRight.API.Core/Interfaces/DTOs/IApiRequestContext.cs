@@ -49,9 +49,10 @@ namespace VALNEVIK.AccountRight.API.Core.Interfaces.DTOs
         int? SkipUriParameter { get; }
 
         /// <summary>
-        /// The $inlinecount parameter of the request, or null when absent.
+        /// The inline count of a collection request: how many entities match its filter, whatever the paging. The
+        /// repository that serves the request reports it; null until then.
         /// </summary>
-        string InlineCountUriParameter { get; }
+        string InlineCountUriParameter { get; set; }
 
         /// <summary>
         /// The query parameters of the request handed to the repositories (name to value).

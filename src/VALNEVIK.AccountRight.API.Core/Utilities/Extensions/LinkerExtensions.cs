@@ -1,5 +1,7 @@
 using System;
 using System.Linq;
+using System.Net.Http;
+using System.Web.Http;
 using System.Web.Http.Routing;
 using VALNEVIK.AccountRight.API.Core.Interfaces.DTOs;
 
@@ -11,19 +13,32 @@ namespace VALNEVIK.AccountRight.API.Core.Utilities.Extensions
     public static class LinkerExtensions
     {
         /// <summary>
-        /// The link of the named route with the given values (null or empty values are left out),
-        /// rewritten by <see cref="RewriteUri"/>; null when the route cannot make the link.
+        /// The link of the named route with the given values, rewritten by <see cref="RewriteUri"/>; null when the
+        /// route cannot make the link. Null or empty values, and values the route's template does not name (such as
+        /// the id of a route without {id}), are left out, so that none ends up in the query string.
         /// </summary>
         public static string RewriteUrlLink(this UrlHelper url, IApiHostingConfiguration configuration, string routeName, object routeValues, string dataCentreLocationCode)
         {
             var values = new HttpRouteValueDictionary(routeValues);
-            foreach (var key in values.Where(v => v.Value == null || Equals(v.Value, string.Empty)).Select(v => v.Key).ToList())
+            var template = RouteTemplate(url, routeName);
+            foreach (var key in values.Where(v => v.Value == null || Equals(v.Value, string.Empty)
+                                                  || (template != null && template.IndexOf("{" + v.Key + "}", StringComparison.OrdinalIgnoreCase) < 0))
+                         .Select(v => v.Key).ToList())
             {
                 values.Remove(key);
             }
 
             var link = url.Link(routeName, values);
             return link == null ? null : RewriteUri(new Uri(link), configuration, dataCentreLocationCode).AbsoluteUri;
+        }
+
+        private static string RouteTemplate(UrlHelper url, string routeName)
+        {
+            var configuration = url.Request == null ? null : url.Request.GetConfiguration();
+            IHttpRoute route;
+            return configuration != null && routeName != null && configuration.Routes.TryGetValue(routeName, out route)
+                ? route.RouteTemplate
+                : null;
         }
 
         /// <summary>
