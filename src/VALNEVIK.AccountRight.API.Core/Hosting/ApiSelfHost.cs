@@ -53,7 +53,6 @@ namespace VALNEVIK.AccountRight.API.Core.Hosting
         public static void Stop()
         {
             ResetEvent.Set();
-            ResetEvent.Reset();
         }
     }
 }
