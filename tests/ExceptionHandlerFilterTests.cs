@@ -30,7 +30,6 @@ namespace VALNEVIK.AccountRight.API.Tests
             yield return new object[] { new FormatException(), HttpStatusCode.BadRequest };
             yield return new object[] { new Microsoft.Data.OData.ODataException("bad $filter"), HttpStatusCode.BadRequest };
             yield return new object[] { new ArgumentNullException("id"), HttpStatusCode.BadRequest };
-            yield return new object[] { new ValidationException(new[] { new ValidationResult(ValidationErrorCodes.RequestBodyRequired, "body") }), HttpStatusCode.BadRequest };
             yield return new object[] { new InvalidOperationException(), HttpStatusCode.InternalServerError };
         }
 
@@ -61,9 +60,10 @@ namespace VALNEVIK.AccountRight.API.Tests
         {
             var exception = new ValidationException(new[] { new ValidationResult(ValidationErrorCodes.RequestBodyRequired, "body") });
 
-            var body = await Raise(exception).Response.Content.ReadAsStringAsync();
+            var response = Raise(exception).Response;
 
-            Assert.Contains("RequestBodyRequired", body);
+            Assert.Equal(HttpStatusCode.BadRequest, response.StatusCode);
+            Assert.Contains("RequestBodyRequired", await response.Content.ReadAsStringAsync());
         }
     }
 }
