@@ -1,4 +1,4 @@
-// Stand-in for Autofac.Integration.WebApi (Autofac.WebApi2), which can't be had here: the package is not served by this NuGet mirror.
+// Stand-in for Autofac.Integration.WebApi (Autofac.WebApi2), which can't be had here: the package registry here does not serve it.
 using System;
 using System.Collections.Generic;
 using System.Web.Http.Dependencies;

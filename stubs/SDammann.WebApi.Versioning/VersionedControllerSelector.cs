@@ -1,4 +1,4 @@
-// Stand-in for SDammann.WebApi.Versioning, which can't be had here: the package is not in this workplace's package lists.
+// Stand-in for SDammann.WebApi.Versioning, which can't be had here: the package registry here does not serve it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
