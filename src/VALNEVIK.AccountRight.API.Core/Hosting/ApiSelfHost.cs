@@ -41,7 +41,14 @@ namespace VALNEVIK.AccountRight.API.Core.Hosting
             {
                 using (var httpHost = new HttpSelfHostServer(configuration))
                 {
-                    httpHost.OpenAsync().Wait();
+                    try
+                    {
+                        httpHost.OpenAsync().Wait();
+                    }
+                    // Mono's listener loses the first accept's IAsyncResult when that accept completes at once; the host listens all the same.
+                    catch (AggregateException e) when (e.InnerException is NullReferenceException && e.InnerException.TargetSite.Name == "BeginAcceptChannel")
+                    {
+                    }
 
                     postStartAction(configuration, container);
 
