@@ -62,7 +62,8 @@ namespace VALNEVIK.AccountRight.API.Tests
 
             using (var companyFile = ApiCompanyFile.Open(Path.Combine(_install.LibraryFolder, "ClearwaterTraders.json"), "Clerk", "clerk-pass"))
             {
-                var page = repository.GetRange(companyFile, 1, 1, new Dictionary<string, string> { { "$orderby", "Amount desc" }, { "$top", "1" } });
+                var filter = "Date gt datetime'2019-07-02T00:00:00' and CustomerName ne 'O''Brien' or UID eq guid'3b1f6c2e-8a44-4d0b-9a51-0c7e2d9f1a01'";
+                var page = repository.GetRange(companyFile, 1, 1, new Dictionary<string, string> { { "$filter", filter }, { "$orderby", "Amount desc" }, { "$top", "1" } });
                 Assert.Equal("00000101", page.Single().Number);
             }
 
@@ -82,7 +83,10 @@ namespace VALNEVIK.AccountRight.API.Tests
 
             Assert.Equal("FRE", result.Single().Id);
             Assert.Equal(2, count);
-            Assert.Throws<ODataException>(() => TaxCodes.AsQueryable().ApplyODataFilter(new Uri(CompanyFile + "TaxCode/?$filter=Colour eq 'red'"), out count));
+            Assert.Equal("Could not find a property named 'Colour' on type 'TaxCode'.",
+                Assert.Throws<ODataException>(() => TaxCodes.AsQueryable().ApplyODataFilter(new Uri(CompanyFile + "TaxCode/?$filter=Colour eq 'red'"), out count)).Message);
+            Assert.Equal("A binary operator with incompatible types was detected. Found operand types 'Edm.Decimal' and 'Edm.Boolean' for operator kind 'eq'.",
+                Assert.Throws<ODataException>(() => TaxCodes.AsQueryable().ApplyODataFilter(new Uri(CompanyFile + "TaxCode/?$filter=Rate eq true"), out count)).Message);
         }
 
         [Fact]

@@ -2,18 +2,22 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Linq.Expressions;
+using System.Linq.Dynamic.Core;
 using System.Net.Http;
+using System.Text.RegularExpressions;
 using Microsoft.Data.OData;
 
 namespace System.Web.Http.OData.Query
 {
     /// <summary>
     /// The $filter, $orderby, $skip and $top options of a request, applied to a query in that order.
-    /// Other query options are left to the caller. Each option may be given once.
+    /// Other query options are left to the caller. Each option may be given once. $filter and $orderby go to
+    /// System.Linq.Dynamic.Core, OData's quoted literals ('it''s', guid'…', datetime'…') turned into its strings.
     /// </summary>
     public class ODataQueryOptions<TEntity>
     {
+        private static readonly Regex QuotedLiteral = new Regex("(?:guid|datetime)?'((?:[^']|'')*)'");
+
         private readonly string _filter;
         private readonly string _orderBy;
 
@@ -83,28 +87,33 @@ namespace System.Web.Http.OData.Query
                 throw new ArgumentNullException("querySettings");
             }
 
-            var elementType = query.ElementType;
             var result = query;
-
-            if (_filter != null)
+            try
             {
-                var predicate = FilterBinder.Bind(_filter, elementType);
-                result = CallQueryable(result, "Where", new[] { elementType }, Expression.Quote(predicate));
+                if (_filter != null)
+                {
+                    result = result.Where(QuotedLiteral.Replace(_filter,
+                        m => "\"" + m.Groups[1].Value.Replace("''", "'").Replace("\\", "\\\\").Replace("\"", "\\\"") + "\""));
+                }
+
+                if (_orderBy != null)
+                {
+                    result = result.OrderBy(_orderBy);
+                }
             }
-
-            if (_orderBy != null)
+            catch (Exception ex)
             {
-                result = ApplyOrderBy(result, _orderBy);
+                throw new ODataException(ToODataMessage(ex.Message), ex);
             }
 
             if (Skip != null)
             {
-                result = CallQueryable(result, "Skip", new[] { elementType }, Expression.Constant(NotNegative(Skip.Value, "$skip")));
+                result = result.Skip(NotNegative(Skip.Value, "$skip"));
             }
 
             if (Top != null)
             {
-                result = CallQueryable(result, "Take", new[] { elementType }, Expression.Constant(NotNegative(Top.Value, "$top")));
+                result = result.Take(NotNegative(Top.Value, "$top"));
             }
 
             return result;
@@ -127,43 +136,13 @@ namespace System.Web.Http.OData.Query
         }
 
         /// <summary>
-        /// Sorts by each "path [asc|desc]" of the comma separated list, the first one first.
+        /// Dynamic LINQ's message for an unknown property or for operands that can't be compared, in OData's words.
         /// </summary>
-        private static IQueryable ApplyOrderBy(IQueryable query, string orderBy)
+        private static string ToODataMessage(string message)
         {
-            var elementType = query.ElementType;
-            var first = true;
-            foreach (var clause in orderBy.Split(','))
-            {
-                var parts = clause.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
-                if (parts.Length == 0 || parts.Length > 2 || (parts.Length == 2 && parts[1] != "asc" && parts[1] != "desc"))
-                {
-                    throw new ODataException(string.Format("Invalid $orderby clause '{0}': a property path, optionally followed by asc or desc, is expected.", clause.Trim()));
-                }
-
-                var descending = parts.Length == 2 && parts[1] == "desc";
-                var parameter = Expression.Parameter(elementType, "it");
-                var key = FilterBinder.BindPropertyPath(parameter, parts[0]);
-                var keyType = Nullable.GetUnderlyingType(key.Type) ?? key.Type;
-                if (!typeof(IComparable).IsAssignableFrom(keyType))
-                {
-                    throw new ODataException(string.Format("The property '{0}' can't be used in $orderby: it is not a single value.", parts[0]));
-                }
-
-                var method = first
-                    ? (descending ? "OrderByDescending" : "OrderBy")
-                    : (descending ? "ThenByDescending" : "ThenBy");
-                query = CallQueryable(query, method, new[] { elementType, key.Type }, Expression.Quote(Expression.Lambda(key, parameter)));
-                first = false;
-            }
-
-            return query;
-        }
-
-        private static IQueryable CallQueryable(IQueryable query, string method, Type[] typeArguments, Expression argument)
-        {
-            var call = Expression.Call(typeof(Queryable), method, typeArguments, query.Expression, argument);
-            return query.Provider.CreateQuery(call);
+            message = Regex.Replace(message, "^No property or field '(.+)' exists in type '(.+)'$", "Could not find a property named '$1' on type '$2'.");
+            return Regex.Replace(message, "^Operator '(.+)' incompatible with operand types '(.+)' and '(.+)'$",
+                "A binary operator with incompatible types was detected. Found operand types 'Edm.$2' and 'Edm.$3' for operator kind '$1'.");
         }
     }
 }

@@ -2,7 +2,7 @@
 namespace System.Web.Http.OData.Query
 {
     /// <summary>
-    /// Settings for applying query options. Nested property paths are always null-safe.
+    /// Settings for applying query options.
     /// </summary>
     public class ODataQuerySettings
     {
