@@ -10,10 +10,6 @@ namespace Microsoft.Data.OData
     [Serializable]
     public class ODataException : InvalidOperationException
     {
-        public ODataException()
-        {
-        }
-
         public ODataException(string message)
             : base(message)
         {

@@ -33,9 +33,6 @@ namespace System.Web.Http.OData.Query
                 throw new ArgumentNullException("request");
             }
 
-            Context = context;
-            Request = request;
-
             var options = new Dictionary<string, string>();
             foreach (var pair in request.GetQueryNameValuePairs())
             {
@@ -60,10 +57,6 @@ namespace System.Web.Http.OData.Query
             Top = top == null ? null : new TopQueryOption(top);
             Skip = skip == null ? null : new SkipQueryOption(skip);
         }
-
-        public ODataQueryContext Context { get; private set; }
-
-        public HttpRequestMessage Request { get; private set; }
 
         /// <summary>
         /// The $top option; null when the request has none.

@@ -1,7 +1,6 @@
 // Stand-in for ASP.NET Web API OData v5 (Microsoft.AspNet.WebApi.OData, with Microsoft.Data.OData and Microsoft.Data.Edm), which can't be had here: the package registry here does not serve them.
 using System;
 using Microsoft.Data.Edm;
-using System.Web.Http.OData.Builder;
 
 namespace System.Web.Http.OData
 {
@@ -21,21 +20,6 @@ namespace System.Web.Http.OData
             {
                 throw new ArgumentNullException("elementClrType");
             }
-
-            var conventionModel = model as ConventionEdmModel;
-            if (conventionModel != null && !conventionModel.ContainsType(elementClrType))
-            {
-                throw new ArgumentException(
-                    string.Format("The given model does not contain the type '{0}'.", elementClrType.FullName),
-                    "elementClrType");
-            }
-
-            Model = model;
-            ElementClrType = elementClrType;
         }
-
-        public IEdmModel Model { get; private set; }
-
-        public Type ElementClrType { get; private set; }
     }
 }
