@@ -27,11 +27,6 @@ namespace Autofac.Integration.WebApi
             _rootScope = new AutofacWebApiDependencyScope(container);
         }
 
-        public ILifetimeScope Container
-        {
-            get { return _container; }
-        }
-
         public IDependencyScope BeginScope()
         {
             return new AutofacWebApiDependencyScope(_container.BeginLifetimeScope(ApiRequestTag));

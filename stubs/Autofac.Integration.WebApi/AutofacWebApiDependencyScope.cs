@@ -24,28 +24,13 @@ namespace Autofac.Integration.WebApi
             _lifetimeScope = lifetimeScope;
         }
 
-        public ILifetimeScope LifetimeScope
-        {
-            get { return _lifetimeScope; }
-        }
-
         public object GetService(Type serviceType)
         {
-            if (serviceType == typeof(IComponentContext) || serviceType == typeof(ILifetimeScope))
-            {
-                return _lifetimeScope;
-            }
-
             return _lifetimeScope.ResolveOptional(serviceType);
         }
 
         public IEnumerable<object> GetServices(Type serviceType)
         {
-            if (!_lifetimeScope.IsRegistered(serviceType))
-            {
-                return Enumerable.Empty<object>();
-            }
-
             var collectionType = typeof(IEnumerable<>).MakeGenericType(serviceType);
             return ((IEnumerable<object>)_lifetimeScope.Resolve(collectionType)).ToList();
         }

@@ -57,22 +57,17 @@ namespace Autofac.Integration.WebApi
         /// <summary>
         /// One instance per request: shared within the lifetime scope that
         /// <see cref="AutofacWebApiDependencyResolver"/> opens for each request (tagged
-        /// <see cref="AutofacWebApiDependencyResolver.ApiRequestTag"/>) or within a scope carrying one of
-        /// <paramref name="lifetimeScopeTags"/>.
+        /// <see cref="AutofacWebApiDependencyResolver.ApiRequestTag"/>).
         /// </summary>
         public static IRegistrationBuilder<TLimit, TActivatorData, TStyle> InstancePerApiRequest<TLimit, TActivatorData, TStyle>(
-            this IRegistrationBuilder<TLimit, TActivatorData, TStyle> registration, params object[] lifetimeScopeTags)
+            this IRegistrationBuilder<TLimit, TActivatorData, TStyle> registration)
         {
             if (registration == null)
             {
                 throw new ArgumentNullException("registration");
             }
 
-            var tags = new[] { AutofacWebApiDependencyResolver.ApiRequestTag }
-                .Concat(lifetimeScopeTags ?? new object[0])
-                .ToArray();
-
-            return registration.InstancePerMatchingLifetimeScope(tags);
+            return registration.InstancePerMatchingLifetimeScope(AutofacWebApiDependencyResolver.ApiRequestTag);
         }
     }
 }
