@@ -39,11 +39,6 @@ namespace SDammann.WebApi.Versioning
             _controllers = new Lazy<Dictionary<ControllerIdentification, List<HttpControllerDescriptor>>>(FindControllers);
         }
 
-        protected HttpConfiguration Configuration
-        {
-            get { return _configuration; }
-        }
-
         public HttpControllerDescriptor SelectController(HttpRequestMessage request)
         {
             if (request == null)
