@@ -6,8 +6,5 @@ namespace VALNEVIK.Huxley.Library.Utilities.FileSystem
     /// </summary>
     public interface IEnvironment
     {
-        string GetMetadataCacheBaseFolder();
-
-        int ProcessorCount { get; }
     }
 }

@@ -2,16 +2,10 @@
 namespace VALNEVIK.Huxley.VersionIndependent.Utilities.Registry
 {
     /// <summary>
-    /// Reads and writes the values under the HuxleyServer registry key.
+    /// Reads the values under the HuxleyServer registry key.
     /// </summary>
     public interface IRegistrySettingsService
     {
         string GetHuxleyServerRegValue(string name, string defaultData, string version = null);
-
-        void SetHuxleyServerRegValue(string value, string data, string version = null);
-
-        void DeleteHuxleyServerRegValue(string value, string version = null);
-
-        void DeleteHuxleyServerRegKey(string key, string version = null);
     }
 }
