@@ -16,24 +16,15 @@ namespace Syncfusion.Pdf
         private static readonly Encoding Latin1 = Encoding.GetEncoding("ISO-8859-1");
 
         private readonly List<Page> _pages = new List<Page>();
-        private byte[] _cachedContent;
-        private bool _closed;
-
-        static PdfDocument()
-        {
-            EnableCache = true;
-        }
 
         /// <summary>
-        /// When set, a document keeps the bytes it wrote on its first save and writes them again on later saves.
+        /// Whether a document keeps the bytes of its first save; the stand-in keeps none.
         /// </summary>
         public static bool EnableCache { get; set; }
 
         internal void AddPage(double width, double height, IEnumerable<PdfTextRun> runs)
         {
-            CheckOpen();
             _pages.Add(new Page(width, height, runs.ToList()));
-            _cachedContent = null;
         }
 
         public void Save(Stream stream)
@@ -43,36 +34,24 @@ namespace Syncfusion.Pdf
                 throw new ArgumentNullException("stream");
             }
 
-            CheckOpen();
-            var content = _cachedContent ?? Write();
-            _cachedContent = EnableCache ? content : null;
+            var content = Write();
             stream.Write(content, 0, content.Length);
         }
 
         /// <summary>
-        /// Closes the document; <paramref name="completely"/> also frees its pages. A closed document can't be saved.
+        /// Closes the document; <paramref name="completely"/> also frees its pages.
         /// </summary>
         public void Close(bool completely)
         {
-            _closed = true;
-            _cachedContent = null;
             if (completely)
             {
                 _pages.Clear();
             }
         }
 
-        private void CheckOpen()
-        {
-            if (_closed)
-            {
-                throw new ObjectDisposedException("PdfDocument", "The document is closed.");
-            }
-        }
-
         private byte[] Write()
         {
-            var pages = _pages.Count > 0 ? _pages : new List<Page> { new Page(595, 842, new List<PdfTextRun>()) };
+            var pages = _pages;
 
             // Objects: 1 catalog, 2 page tree, 3 font, then a page and its content stream for each page.
             var objects = new List<string>
