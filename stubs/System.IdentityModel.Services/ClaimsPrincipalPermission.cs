@@ -21,12 +21,7 @@ namespace System.IdentityModel.Services
 
         public static void CheckAccess(string resource, string action)
         {
-            var principal = Thread.CurrentPrincipal as ClaimsPrincipal
-                            ?? (Thread.CurrentPrincipal != null
-                                ? new ClaimsPrincipal(Thread.CurrentPrincipal)
-                                : new ClaimsPrincipal(new ClaimsIdentity()));
-
-            var context = new AuthorizationContext(principal, resource, action);
+            var context = new AuthorizationContext((ClaimsPrincipal)Thread.CurrentPrincipal, resource, action);
             if (!AuthorizationManager.Value.CheckAccess(context))
             {
                 throw new SecurityException(string.Format(

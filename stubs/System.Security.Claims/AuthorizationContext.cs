@@ -24,11 +24,7 @@ namespace System.Security.Claims
 
             Principal = principal;
             Resource = new Collection<Claim> { new Claim(ClaimTypes.Name, resource) };
-            Action = new Collection<Claim>();
-            if (action != null)
-            {
-                Action.Add(new Claim(ClaimTypes.Name, action));
-            }
+            Action = new Collection<Claim> { new Claim(ClaimTypes.Name, action) };
         }
 
         public ClaimsPrincipal Principal { get; private set; }

@@ -113,11 +113,6 @@ namespace VALNEVIK.Huxley.Library.MetadataCache
                 return CountryCode.Unknown;
             }
 
-            if (country.Type == JTokenType.Integer)
-            {
-                return (CountryCode)(int)country;
-            }
-
             CountryCode code;
             return Enum.TryParse((string)country, true, out code) && Enum.IsDefined(typeof(CountryCode), code)
                 ? code
@@ -125,7 +120,7 @@ namespace VALNEVIK.Huxley.Library.MetadataCache
         }
 
         /// <summary>
-        /// "ProductLevel" may be a plain value or an object holding a "Code".
+        /// "ProductLevel" is an object holding a "Code".
         /// </summary>
         private static string ParseProductLevel(JToken productLevel)
         {
@@ -134,13 +129,7 @@ namespace VALNEVIK.Huxley.Library.MetadataCache
                 return null;
             }
 
-            if (productLevel.Type == JTokenType.Object)
-            {
-                var code = productLevel["Code"] ?? productLevel["Name"];
-                return code == null ? null : code.ToString();
-            }
-
-            return productLevel.ToString();
+            return (string)productLevel["Code"];
         }
     }
 }

@@ -30,18 +30,13 @@ namespace VALNEVIK.Huxley.VersionIndependent.Utilities.Library
         }
 
         /// <summary>
-        /// The library root named in the registry; null when none is set, unless <paramref name="throwOnEmpty"/>.
+        /// The library root named in the registry; null when none is set.
         /// </summary>
         public string GetLibraryRoot(bool throwOnEmpty = true)
         {
             var root = _registrySettingsService.GetHuxleyServerRegValue(LibraryRootValueName, null);
             if (string.IsNullOrWhiteSpace(root))
             {
-                if (throwOnEmpty)
-                {
-                    throw new InvalidOperationException("The company file library location is not set.");
-                }
-
                 return null;
             }
 
