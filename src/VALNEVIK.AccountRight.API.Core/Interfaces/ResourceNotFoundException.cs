@@ -1,7 +1,6 @@
 using System;
 using VALNEVIK.AccountRight.API.Core.Base;
 using System.Runtime.Serialization;
-using System.Security.Permissions;
 
 namespace VALNEVIK.AccountRight.API.Core.Interfaces
 {
@@ -11,27 +10,14 @@ namespace VALNEVIK.AccountRight.API.Core.Interfaces
     [Serializable]
     public class ResourceNotFoundException : AccountRightApiBaseException
     {
-        private const string ErrorCodeKey = "ErrorCode";
-
         public ResourceNotFoundException(ResourceNotFoundErrorCode errorCode)
             : base(GetMessage(errorCode))
         {
-            ErrorCode = errorCode;
         }
 
         protected ResourceNotFoundException(SerializationInfo info, StreamingContext context)
             : base(info, context)
         {
-            ErrorCode = (ResourceNotFoundErrorCode)info.GetValue(ErrorCodeKey, typeof(ResourceNotFoundErrorCode));
-        }
-
-        public ResourceNotFoundErrorCode ErrorCode { get; private set; }
-
-        [SecurityPermission(SecurityAction.Demand, SerializationFormatter = true)]
-        public override void GetObjectData(SerializationInfo info, StreamingContext context)
-        {
-            info.AddValue(ErrorCodeKey, ErrorCode, typeof(ResourceNotFoundErrorCode));
-            base.GetObjectData(info, context);
         }
 
         private static string GetMessage(ResourceNotFoundErrorCode errorCode)
@@ -52,10 +38,8 @@ namespace VALNEVIK.AccountRight.API.Core.Interfaces
                     return "The product version of the company file is not supported.";
                 case ResourceNotFoundErrorCode.CompanyFileDataMismatchError:
                     return "The company file data does not match the installed AccountRight version.";
-                case ResourceNotFoundErrorCode.CompanyFileNotFound:
-                    return "The company file was not found.";
                 default:
-                    return "Resource not found.";
+                    return "The company file was not found.";
             }
         }
     }

@@ -42,7 +42,7 @@ namespace VALNEVIK.AccountRight.API.Core.Domain.Exceptions
             get
             {
                 var names = string.Join(", ", paramNames ?? new string[0]);
-                var error = Error.CreateError((int)ErrorCode, ErrorCode.ToString(), GetMessage(ErrorCode, names), names);
+                var error = Error.CreateError((int)ErrorCode, ErrorCode.ToString(), string.Format("A value is required for {0}", names), names);
                 return new IValidationResult[] { new BadRequestResult(error) };
             }
         }
@@ -53,17 +53,6 @@ namespace VALNEVIK.AccountRight.API.Core.Domain.Exceptions
             base.GetObjectData(info, context);
             info.AddValue(ErrorCodeKey, (int)ErrorCode);
             info.AddValue(ParamNamesKey, paramNames, typeof(string[]));
-        }
-
-        private static string GetMessage(GenericBadRequestErrorCode errorCode, string names)
-        {
-            switch (errorCode)
-            {
-                case GenericBadRequestErrorCode.MissingValueForKey:
-                    return string.Format("A value is required for {0}", names);
-                default:
-                    return "The request can't be processed with the given parameters";
-            }
         }
 
         private class BadRequestResult : IValidationResult
