@@ -13,17 +13,6 @@ namespace VALNEVIK.AccountRight.API.Core.Base
     {
         private const string ValidationResultKey = "ValidationResult";
 
-        public ValidationResultException(Error validationResult)
-            : base(validationResult == null ? null : validationResult.Message)
-        {
-            if (validationResult == null)
-            {
-                throw new ArgumentNullException("validationResult");
-            }
-
-            ValidationResult = validationResult;
-        }
-
         protected ValidationResultException(SerializationInfo info, StreamingContext context)
             : base(info, context)
         {
