@@ -10,8 +10,5 @@ namespace VALNEVIK.AccountRight.API.Core
     /// </summary>
     public class CoreControllerModule : Module
     {
-        protected override void Load(ContainerBuilder builder)
-        {
-        }
     }
 }

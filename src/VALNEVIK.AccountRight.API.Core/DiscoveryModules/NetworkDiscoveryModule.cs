@@ -1,8 +1,6 @@
 using System.Configuration;
 using Autofac;
 using VALNEVIK.AccountRight.API.CompanyFileManager;
-using VALNEVIK.AccountRight.API.Core.DiscoveryHelpers;
-using VALNEVIK.AccountRight.API.Core.Hosting;
 using VALNEVIK.AccountRight.API.Core.Interfaces.DTOs;
 using VALNEVIK.AccountRight.API.Core.Library;
 using VALNEVIK.Huxley.Library.API;
@@ -35,20 +33,6 @@ namespace VALNEVIK.AccountRight.API.Core.DiscoveryModules
             }
 
             return libraryPath;
-        }
-
-        protected override void RegisterDiscoveryHelper(ContainerBuilder builder)
-        {
-            builder.RegisterType<LocalAdapterDiscoveryRegistryHelper>()
-                .As<ILocalAdapterDiscoveryRegistryHelper>();
-
-            builder.RegisterType<LocalAdapterDiscoveryHelper>()
-                .As<IDiscoveryHelper>();
-
-            builder.RegisterType<LibraryLocationMonitor>()
-                .As<ILibraryLocationMonitor>();
-
-            builder.RegisterInstance(new ApiRequestContextFactory(InstallationContext.Network)).As<IApiRequestContextFactory>().SingleInstance();
         }
     }
 }
