@@ -6,12 +6,8 @@ namespace VALNEVIK.AccountRight.API.Core.Domain.Validation
 {
     public static class DataContractValidationExtensions
     {
-        private const string VersionKey = "Version";
-        private const string OperationKey = "Operation";
-
         /// <summary>
-        /// Checks the data annotations of the instance's properties. The version and the operation are handed to
-        /// the validation attributes through the items of the validation context.
+        /// Checks the data annotations of the instance's properties.
         /// </summary>
         /// <returns>The failed validations; empty when the instance is valid.</returns>
         public static IList<ValidationResult> Validate<T>(this T instance, Version version, string operation)
@@ -24,13 +20,7 @@ namespace VALNEVIK.AccountRight.API.Core.Domain.Validation
                 return results;
             }
 
-            var items = new Dictionary<object, object>
-            {
-                { VersionKey, version },
-                { OperationKey, operation }
-            };
-
-            Validator.TryValidateObject(instance, new ValidationContext(instance, null, items), results, true);
+            Validator.TryValidateObject(instance, new ValidationContext(instance), results, true);
 
             return results;
         }

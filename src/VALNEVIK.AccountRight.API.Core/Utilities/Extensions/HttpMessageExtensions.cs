@@ -8,7 +8,7 @@ namespace VALNEVIK.AccountRight.API.Core.Utilities.Extensions
         private const string ApiRequestContextKey = "ApiRequestContext";
 
         /// <summary>
-        /// The context of the request: the one set on it, else the one of its dependency scope (one per request).
+        /// The context of the request: the one set on it.
         /// </summary>
         public static IApiRequestContext GetApiRequestContext(this HttpRequestMessage request)
         {
@@ -18,18 +18,7 @@ namespace VALNEVIK.AccountRight.API.Core.Utilities.Extensions
                 return (IApiRequestContext)context;
             }
 
-            if (request.GetConfiguration() == null)
-            {
-                return null;
-            }
-
-            var resolved = (IApiRequestContext)request.GetDependencyScope().GetService(typeof(IApiRequestContext));
-            if (resolved != null)
-            {
-                request.SetApiRequestContext(resolved);
-            }
-
-            return resolved;
+            return null;
         }
 
         public static void SetApiRequestContext(this HttpRequestMessage request, IApiRequestContext context)
