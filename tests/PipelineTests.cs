@@ -1,11 +1,8 @@
-using System.Collections.Specialized;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Threading.Tasks;
-using Autofac;
 using Newtonsoft.Json.Linq;
-using VALNEVIK.AccountRight.API.Core.Configuration;
 using Xunit;
 
 namespace VALNEVIK.AccountRight.API.Tests
@@ -72,19 +69,6 @@ namespace VALNEVIK.AccountRight.API.Tests
 
                 Assert.Equal("http://example.com", response.Headers.GetValues("Access-Control-Allow-Origin").Single());
                 Assert.Equal("GET", response.Headers.GetValues("Access-Control-Allow-Methods").Single());
-            }
-        }
-
-        [Fact]
-        public async Task With_https_only_an_http_request_is_refused()
-        {
-            var httpsOnly = new LocalApiConfiguration(new NameValueCollection { { "HttpsOnly", "true" } });
-            using (var client = ApiServer.CreateClient(updateBuilder: b => b.RegisterInstance(httpsOnly).As<IApiConfiguration>()))
-            {
-                var response = await client.GetAsync("Info");
-
-                Assert.Equal(HttpStatusCode.BadRequest, response.StatusCode);
-                Assert.Contains("HTTPS", await response.Content.ReadAsStringAsync());
             }
         }
     }

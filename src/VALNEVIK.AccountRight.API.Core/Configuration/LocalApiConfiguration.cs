@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Collections.Specialized;
 using System.Configuration;
 using System.Globalization;
 
@@ -23,19 +22,14 @@ namespace VALNEVIK.AccountRight.API.Core.Configuration
         private const string DefaultHomeName = "AccountRight";
 
         public LocalApiConfiguration()
-            : this(ConfigurationManager.AppSettings)
         {
-        }
-
-        public LocalApiConfiguration(NameValueCollection appSettings)
-        {
-            HomeName = ReadString(appSettings, HomeNameKey, DefaultHomeName).Trim('/');
-            HttpsOnly = ReadBoolean(appSettings, HttpsOnlyKey, false);
-            PublicAddressServer = ReadString(appSettings, PublicAddressServerKey, string.Empty);
-            PublicAddressPort = ReadPort(appSettings, PublicAddressPortKey, 0);
-            InternalAddressServer = ReadString(appSettings, InternalAddressServerKey, string.Empty);
-            DataCentreMap = ReadMap(appSettings, DataCentreMapKey);
-            DataCentreInternalMap = ReadMap(appSettings, DataCentreInternalMapKey);
+            HomeName = ReadString(HomeNameKey, DefaultHomeName).Trim('/');
+            HttpsOnly = ReadBoolean(HttpsOnlyKey, false);
+            PublicAddressServer = ReadString(PublicAddressServerKey, string.Empty);
+            PublicAddressPort = ReadPort(PublicAddressPortKey, 0);
+            InternalAddressServer = ReadString(InternalAddressServerKey, string.Empty);
+            DataCentreMap = ReadMap(DataCentreMapKey);
+            DataCentreInternalMap = ReadMap(DataCentreInternalMapKey);
         }
 
         public string HomeName { get; private set; }
@@ -52,15 +46,15 @@ namespace VALNEVIK.AccountRight.API.Core.Configuration
 
         public IDictionary<string, string> DataCentreInternalMap { get; private set; }
 
-        private static string ReadString(NameValueCollection appSettings, string key, string defaultValue)
+        private static string ReadString(string key, string defaultValue)
         {
-            var value = appSettings[key];
+            var value = ConfigurationManager.AppSettings[key];
             return string.IsNullOrWhiteSpace(value) ? defaultValue : value.Trim();
         }
 
-        private static bool ReadBoolean(NameValueCollection appSettings, string key, bool defaultValue)
+        private static bool ReadBoolean(string key, bool defaultValue)
         {
-            var value = ReadString(appSettings, key, null);
+            var value = ReadString(key, null);
             if (value == null)
             {
                 return defaultValue;
@@ -75,9 +69,9 @@ namespace VALNEVIK.AccountRight.API.Core.Configuration
             return result;
         }
 
-        private static int ReadPort(NameValueCollection appSettings, string key, int defaultValue)
+        private static int ReadPort(string key, int defaultValue)
         {
-            var value = ReadString(appSettings, key, null);
+            var value = ReadString(key, null);
             if (value == null)
             {
                 return defaultValue;
@@ -95,10 +89,10 @@ namespace VALNEVIK.AccountRight.API.Core.Configuration
         /// <summary>
         /// Reads a map written "code=host;code=host" (codes compared without case).
         /// </summary>
-        private static IDictionary<string, string> ReadMap(NameValueCollection appSettings, string key)
+        private static IDictionary<string, string> ReadMap(string key)
         {
             var map = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-            var value = ReadString(appSettings, key, null);
+            var value = ReadString(key, null);
             if (value == null)
             {
                 return map;
