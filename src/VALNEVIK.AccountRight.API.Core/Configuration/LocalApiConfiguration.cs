@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Configuration;
-using System.Globalization;
 
 namespace VALNEVIK.AccountRight.API.Core.Configuration
 {
@@ -24,9 +23,9 @@ namespace VALNEVIK.AccountRight.API.Core.Configuration
         public LocalApiConfiguration()
         {
             HomeName = ReadString(HomeNameKey, DefaultHomeName).Trim('/');
-            HttpsOnly = ReadBoolean(HttpsOnlyKey, false);
+            HttpsOnly = bool.Parse(ReadString(HttpsOnlyKey, "false"));
             PublicAddressServer = ReadString(PublicAddressServerKey, string.Empty);
-            PublicAddressPort = ReadPort(PublicAddressPortKey, 0);
+            PublicAddressPort = int.Parse(ReadString(PublicAddressPortKey, "0"));
             InternalAddressServer = ReadString(InternalAddressServerKey, string.Empty);
             DataCentreMap = ReadMap(DataCentreMapKey);
             DataCentreInternalMap = ReadMap(DataCentreInternalMapKey);
@@ -52,40 +51,6 @@ namespace VALNEVIK.AccountRight.API.Core.Configuration
             return string.IsNullOrWhiteSpace(value) ? defaultValue : value.Trim();
         }
 
-        private static bool ReadBoolean(string key, bool defaultValue)
-        {
-            var value = ReadString(key, null);
-            if (value == null)
-            {
-                return defaultValue;
-            }
-
-            bool result;
-            if (!bool.TryParse(value, out result))
-            {
-                throw new ConfigurationErrorsException(string.Format("appSettings '{0}' must be true or false, not '{1}'.", key, value));
-            }
-
-            return result;
-        }
-
-        private static int ReadPort(string key, int defaultValue)
-        {
-            var value = ReadString(key, null);
-            if (value == null)
-            {
-                return defaultValue;
-            }
-
-            int result;
-            if (!int.TryParse(value, NumberStyles.None, CultureInfo.InvariantCulture, out result) || result > 65535)
-            {
-                throw new ConfigurationErrorsException(string.Format("appSettings '{0}' must be a port number (0 to 65535), not '{1}'.", key, value));
-            }
-
-            return result;
-        }
-
         /// <summary>
         /// Reads a map written "code=host;code=host" (codes compared without case).
         /// </summary>
@@ -100,17 +65,7 @@ namespace VALNEVIK.AccountRight.API.Core.Configuration
 
             foreach (var entry in value.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
             {
-                if (string.IsNullOrWhiteSpace(entry))
-                {
-                    continue;
-                }
-
                 var pieces = entry.Split(new[] { '=' }, 2);
-                if (pieces.Length != 2 || string.IsNullOrWhiteSpace(pieces[0]) || string.IsNullOrWhiteSpace(pieces[1]))
-                {
-                    throw new ConfigurationErrorsException(string.Format("appSettings '{0}' must be written 'code=host;code=host', '{1}' is not.", key, entry.Trim()));
-                }
-
                 map[pieces[0].Trim()] = pieces[1].Trim();
             }
 
