@@ -19,20 +19,8 @@ namespace VALNEVIK.AccountRight.API.Core.DiscoveryModules
         {
             base.Load(builder);
 
-            builder.Register(c => new LibraryService(GetNetworkLibraryPath())).As<ILibraryService>().SingleInstance();
+            builder.Register(c => new LibraryService(ConfigurationManager.AppSettings[NetworkLibraryPathKey])).As<ILibraryService>().SingleInstance();
             builder.RegisterType<CompanyFileRepositoryLibraryService>().As<ICompanyFileRepository>();
-        }
-
-        private static string GetNetworkLibraryPath()
-        {
-            var libraryPath = ConfigurationManager.AppSettings[NetworkLibraryPathKey];
-            if (string.IsNullOrWhiteSpace(libraryPath))
-            {
-                throw new ConfigurationErrorsException(
-                    string.Format("The '{0}' setting (the folder of the network library) is not provided in the configuration file", NetworkLibraryPathKey));
-            }
-
-            return libraryPath;
         }
     }
 }
