@@ -15,7 +15,6 @@ namespace VALNEVIK.AccountRight.API
             var context = new ApiExecutionContext
             {
                 InstallationContext = ReadSetting(settings["InstallationContext"], InstallationContext.HostedOnLocalhost),
-                AuthenticationMode = ReadSetting(settings["AuthenticationMode"], AuthenticationMode.AuthHeader)
             };
 
             Console.CancelKeyPress += (sender, e) =>
