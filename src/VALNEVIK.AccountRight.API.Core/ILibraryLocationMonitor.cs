@@ -1,12 +1,9 @@
-using System;
-
 namespace VALNEVIK.AccountRight.API.Core
 {
     /// <summary>
     /// Watches the registry value that holds the library location and calls back when it changes.
     /// </summary>
-    public interface ILibraryLocationMonitor : IDisposable
+    public interface ILibraryLocationMonitor
     {
-        void StartMonitor(Action action, string path);
     }
 }

@@ -25,12 +25,9 @@ namespace VALNEVIK.AccountRight.API.Core.DomainMgmt
         public CompanyFileAuthenticationProxy(Func<IApiCompanyFile> createCompanyFile, ILogWriter logWriter)
         {
             CreateCompanyFile = createCompanyFile;
-            LogWriter = logWriter;
         }
 
         private Func<IApiCompanyFile> CreateCompanyFile { get; set; }
-
-        private ILogWriter LogWriter { get; set; }
 
         /// <summary>
         /// Opens the company file with the credentials of the connection context.

@@ -10,9 +10,6 @@ namespace VALNEVIK.AccountRight.API.Core.Interfaces
     {
         public ExcludeFromCoverageAttribute(string reason)
         {
-            Reason = reason;
         }
-
-        public string Reason { get; private set; }
     }
 }
