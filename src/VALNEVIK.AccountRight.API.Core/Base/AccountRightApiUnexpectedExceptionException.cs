@@ -16,13 +16,8 @@ namespace VALNEVIK.AccountRight.API.Core.Base
         private const string UnexpectedExceptionToStringKey = "UnexpectedExceptionToString";
 
         public AccountRightApiUnexpectedExceptionException(Exception inner)
-            : base(inner == null ? "An unexpected error occurred." : inner.Message)
+            : base(inner.Message)
         {
-            if (inner == null)
-            {
-                throw new ArgumentNullException("inner");
-            }
-
             UnexpectedExceptionType = inner.GetType().FullName;
             UnexpectedExceptionToString = inner.ToString();
         }

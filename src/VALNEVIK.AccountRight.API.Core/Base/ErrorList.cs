@@ -17,7 +17,7 @@ namespace VALNEVIK.AccountRight.API.Core.Base
 
         public ErrorList(IEnumerable<Error> errors)
         {
-            Errors = errors == null ? new List<Error>() : errors.ToList();
+            Errors = errors.ToList();
         }
 
         [DataMember]

@@ -17,7 +17,7 @@ namespace VALNEVIK.AccountRight.API.Core.Base
         public ValidationException(IEnumerable<ValidationResult> validationResults)
             : base(CreateMessage(validationResults))
         {
-            ValidationResults = (validationResults ?? Enumerable.Empty<ValidationResult>()).ToArray();
+            ValidationResults = validationResults.ToArray();
         }
 
         protected ValidationException(SerializationInfo info, StreamingContext context)
@@ -37,7 +37,7 @@ namespace VALNEVIK.AccountRight.API.Core.Base
 
         private static string CreateMessage(IEnumerable<ValidationResult> validationResults)
         {
-            var messages = (validationResults ?? Enumerable.Empty<ValidationResult>()).Select(result => result.Error.Message).Where(message => !string.IsNullOrEmpty(message));
+            var messages = validationResults.Select(result => result.Error.Message).Where(message => !string.IsNullOrEmpty(message));
             return "Validation failed: " + string.Join("; ", messages);
         }
     }

@@ -10,11 +10,6 @@ namespace VALNEVIK.AccountRight.API.Core.Base
     {
         public ValidationResult(Error error)
         {
-            if (error == null)
-            {
-                throw new ArgumentNullException("error");
-            }
-
             Error = error;
         }
 

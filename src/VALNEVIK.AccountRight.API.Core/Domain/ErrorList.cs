@@ -13,7 +13,7 @@ namespace VALNEVIK.AccountRight.API.Core.Domain
     {
         public ErrorList(IEnumerable<Error> errors)
         {
-            Errors = errors == null ? new List<Error>() : errors.ToList();
+            Errors = errors.ToList();
         }
 
         [DataMember]

@@ -65,10 +65,10 @@ namespace VALNEVIK.AccountRight.API.Core.DomainMgmt
         {
             var identity = new ClaimsIdentity(new[]
             {
-                new Claim(ClaimTypes.Name, connectionContext.Username ?? connectionContext.MyDotUserName ?? string.Empty),
-                new Claim(ProductVersionClaimType, connectionContext.ProductVersion ?? string.Empty)
+                new Claim(ClaimTypes.Name, connectionContext.Username),
+                new Claim(ProductVersionClaimType, connectionContext.ProductVersion)
             }, AuthenticationType);
-            identity.AddClaims((roles ?? Enumerable.Empty<string>()).Select(role => new Claim(ClaimTypes.Role, role)));
+            identity.AddClaims(roles.Select(role => new Claim(ClaimTypes.Role, role)));
 
             return new ClaimsPrincipal(identity);
         }

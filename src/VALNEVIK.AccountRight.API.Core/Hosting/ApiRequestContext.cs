@@ -66,11 +66,6 @@ namespace VALNEVIK.AccountRight.API.Core.Hosting
             get
             {
                 var parameters = new Dictionary<string, string>();
-                if (OriginalRequestUri == null)
-                {
-                    return parameters;
-                }
-
                 var query = OriginalRequestUri.ParseQueryString();
                 foreach (var key in query.AllKeys)
                 {

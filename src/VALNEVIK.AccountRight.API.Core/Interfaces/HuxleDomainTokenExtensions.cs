@@ -36,7 +36,7 @@ namespace VALNEVIK.AccountRight.API.Core.Interfaces
         public static HuxleyDomainToken? GetTokenByProductVersion(string productVersion)
         {
             Version version;
-            if (string.IsNullOrWhiteSpace(productVersion) || !Version.TryParse(productVersion.Trim(), out version))
+            if (!Version.TryParse(productVersion.Trim(), out version))
             {
                 return null;
             }
@@ -59,7 +59,7 @@ namespace VALNEVIK.AccountRight.API.Core.Interfaces
         /// </summary>
         public static string GetVersionStringByToken(this HuxleyDomainToken token)
         {
-            return GetDetails(token).ProductVersion;
+            return Tokens[token].ProductVersion;
         }
 
         /// <summary>
@@ -75,18 +75,7 @@ namespace VALNEVIK.AccountRight.API.Core.Interfaces
         /// </summary>
         public static Tuple<Guid, Guid> InstallerProductGuids(this HuxleyDomainToken token)
         {
-            return GetDetails(token).InstallerProductGuids;
-        }
-
-        private static TokenDetails GetDetails(HuxleyDomainToken token)
-        {
-            TokenDetails details;
-            if (!Tokens.TryGetValue(token, out details))
-            {
-                throw new ArgumentOutOfRangeException("token", token, "Unknown Huxley domain token.");
-            }
-
-            return details;
+            return Tokens[token].InstallerProductGuids;
         }
 
         private class TokenDetails

@@ -50,7 +50,7 @@ namespace VALNEVIK.AccountRight.API.Core.Utilities
 
         public void LogError(HttpRequestMessage request, LogLevel level, string message, Exception exception)
         {
-            var prefix = request == null ? string.Empty : SplunkFormatHelper.Format("RequestId", request.GetCorrelationId()) + ";";
+            var prefix = SplunkFormatHelper.Format("RequestId", request.GetCorrelationId()) + ";";
             Write(level, prefix + message, exception);
         }
 

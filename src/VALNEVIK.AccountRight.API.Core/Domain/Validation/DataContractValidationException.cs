@@ -19,7 +19,7 @@ namespace VALNEVIK.AccountRight.API.Core.Domain.Validation
         public DataContractValidationException(IEnumerable<ValidationResult> validationResults)
             : base("The data contract validation failed.")
         {
-            ValidationResults = (validationResults ?? Enumerable.Empty<ValidationResult>()).ToList();
+            ValidationResults = validationResults.ToList();
         }
 
         protected DataContractValidationException(SerializationInfo info, StreamingContext context)

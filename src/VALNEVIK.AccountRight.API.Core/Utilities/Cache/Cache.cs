@@ -29,12 +29,6 @@ namespace VALNEVIK.AccountRight.API.Core.Utilities.Cache
 
         public void Set(string key, T value, TimeSpan expiry)
         {
-            if (value == null)
-            {
-                _cache.Remove(key);
-                return;
-            }
-
             _cache.Set(key, value, DateTimeOffset.UtcNow.Add(expiry));
         }
 

@@ -22,11 +22,6 @@ namespace VALNEVIK.AccountRight.API.Core.Utilities.Diagnostics
 
         public void Dispose()
         {
-            if (!_stopwatch.IsRunning)
-            {
-                return;
-            }
-
             _stopwatch.Stop();
             if (_logWriter != null)
             {

@@ -34,7 +34,7 @@ namespace VALNEVIK.AccountRight.API.Core.Utilities.Extensions
 
         private static string RouteTemplate(UrlHelper url, string routeName)
         {
-            var configuration = url.Request == null ? null : url.Request.GetConfiguration();
+            var configuration = url.Request.GetConfiguration();
             IHttpRoute route;
             return configuration != null && routeName != null && configuration.Routes.TryGetValue(routeName, out route)
                 ? route.RouteTemplate
@@ -47,14 +47,13 @@ namespace VALNEVIK.AccountRight.API.Core.Utilities.Extensions
         /// </summary>
         public static Uri RewriteUri(Uri uri, IApiHostingConfiguration configuration, string dataCentreLocationCode)
         {
-            if (uri == null || configuration == null)
+            if (uri == null)
             {
                 return uri;
             }
 
             string server;
             if (string.IsNullOrEmpty(dataCentreLocationCode)
-                || configuration.DataCentreMap == null
                 || !configuration.DataCentreMap.TryGetValue(dataCentreLocationCode, out server))
             {
                 server = configuration.PublicAddressServer;
