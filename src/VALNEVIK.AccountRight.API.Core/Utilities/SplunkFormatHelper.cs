@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Net.Http;
-using System.Text.RegularExpressions;
 
 namespace VALNEVIK.AccountRight.API.Core.Utilities
 {
@@ -9,8 +8,6 @@ namespace VALNEVIK.AccountRight.API.Core.Utilities
     /// </summary>
     public static class SplunkFormatHelper
     {
-        private static readonly Regex PasswordParameter = new Regex(@"(?<=[?&]password=)[^&#]*", RegexOptions.IgnoreCase);
-
         public static string Serialize(HttpRequestMessage request, string stage, string clientIp)
         {
             return Format(
@@ -22,7 +19,7 @@ namespace VALNEVIK.AccountRight.API.Core.Utilities
         }
 
         /// <summary>
-        /// Joins names and values given in turn; a password in the query string of a value is masked.
+        /// Joins names and values given in turn.
         /// </summary>
         internal static string Format(params object[] namesAndValues)
         {
@@ -30,7 +27,7 @@ namespace VALNEVIK.AccountRight.API.Core.Utilities
             for (var i = 0; i + 1 < namesAndValues.Length; i += 2)
             {
                 var value = namesAndValues[i + 1] == null ? string.Empty : namesAndValues[i + 1].ToString();
-                pairs.Add(namesAndValues[i] + "=" + PasswordParameter.Replace(value, "***"));
+                pairs.Add(namesAndValues[i] + "=" + value);
             }
 
             return string.Join(";", pairs);
