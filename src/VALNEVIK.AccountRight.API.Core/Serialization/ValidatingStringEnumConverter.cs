@@ -19,7 +19,7 @@ namespace VALNEVIK.AccountRight.API.Core.Serialization
             }
 
             var enumType = Nullable.GetUnderlyingType(objectType) ?? objectType;
-            if (!enumType.IsDefined(typeof(FlagsAttribute), false) && !Enum.IsDefined(enumType, value))
+            if (!Enum.IsDefined(enumType, value))
             {
                 throw new JsonSerializationException(string.Format("Error converting value {0} to type '{1}'. Path '{2}'.", value, enumType.Name, reader.Path));
             }
