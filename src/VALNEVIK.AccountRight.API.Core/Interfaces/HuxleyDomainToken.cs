@@ -1,12 +1,9 @@
-using System;
-
 namespace VALNEVIK.AccountRight.API.Core.Interfaces
 {
     /// <summary>
     /// The AccountRight product versions served by the API; each one is served from its own AppDomain.
     /// See <see cref="HuxleDomainTokenExtensions"/> for the product version of each token.
     /// </summary>
-    [Serializable]
     public enum HuxleyDomainToken
     {
         /// <summary>

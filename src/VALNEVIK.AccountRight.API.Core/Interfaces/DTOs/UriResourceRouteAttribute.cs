@@ -6,7 +6,7 @@ namespace VALNEVIK.AccountRight.API.Core.Interfaces.DTOs
     /// Names the route used to build the URI of an entity type. The *Property members name a non-public instance
     /// property of the entity whose value replaces the fixed route or controller name.
     /// </summary>
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = false, Inherited = true)]
+    [AttributeUsage(AttributeTargets.Class)]
     public class UriResourceRouteAttribute : Attribute
     {
         public string RouteName { get; set; }
