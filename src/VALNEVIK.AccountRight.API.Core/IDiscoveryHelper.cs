@@ -2,9 +2,6 @@ using VALNEVIK.AccountRight.API.Core.Interfaces;
 
 namespace VALNEVIK.AccountRight.API.Core
 {
-    /// <summary>
-    /// Finds the AccountRight installation that serves a product version and how to set up its AppDomain.
-    /// </summary>
     public interface IDiscoveryHelper
     {
         string ConfigurationFilePath(HuxleyDomainToken token);

@@ -1,8 +1,5 @@
 namespace VALNEVIK.AccountRight.API.Core
 {
-    /// <summary>
-    /// An opened registry key of an AccountRight installation.
-    /// </summary>
     public interface ILocalAdapterDiscoveryRegistryKey
     {
         string InstallLocation { get; }

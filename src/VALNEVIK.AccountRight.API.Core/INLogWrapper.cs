@@ -3,9 +3,6 @@ using NLog;
 
 namespace VALNEVIK.AccountRight.API.Core
 {
-    /// <summary>
-    /// The NLog logger of the service. Info, Warn and Error have the signatures of <see cref="Logger"/>.
-    /// </summary>
     public interface INLogWrapper
     {
         void Info(string message);

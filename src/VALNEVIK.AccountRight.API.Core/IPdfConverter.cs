@@ -1,8 +1,5 @@
 namespace VALNEVIK.AccountRight.API.Core
 {
-    /// <summary>
-    /// Converts XPS documents to PDF.
-    /// </summary>
     public interface IPdfConverter
     {
         byte[] ConvertXpsToPdf(byte[] xps);

@@ -4,9 +4,6 @@ using NLog;
 
 namespace VALNEVIK.AccountRight.API.Core
 {
-    /// <summary>
-    /// Service-wide log writer used by the message handlers and filters.
-    /// </summary>
     public interface IServiceLogWriter
     {
         void LogInformation(HttpRequestMessage request, string message);

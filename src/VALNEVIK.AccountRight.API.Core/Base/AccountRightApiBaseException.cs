@@ -3,9 +3,6 @@ using System.Runtime.Serialization;
 
 namespace VALNEVIK.AccountRight.API.Core.Base
 {
-    /// <summary>
-    /// Base of the exceptions the API raises itself; they pass through ProxyExtensions.HandleUnexpectedException unwrapped.
-    /// </summary>
     [Serializable]
     public class AccountRightApiBaseException : Exception
     {

@@ -4,11 +4,6 @@ using System.Security.Permissions;
 
 namespace VALNEVIK.AccountRight.API.Core.Base
 {
-    /// <summary>
-    /// Wraps an unexpected exception raised inside a version AppDomain. Only the type name and the text of the
-    /// original exception are kept, so that it crosses into the main AppDomain even when the original exception's
-    /// type lives in an assembly that only the version AppDomain can load.
-    /// </summary>
     [Serializable]
     public class AccountRightApiUnexpectedExceptionException : AccountRightApiBaseException
     {
@@ -29,14 +24,8 @@ namespace VALNEVIK.AccountRight.API.Core.Base
             UnexpectedExceptionToString = info.GetString(UnexpectedExceptionToStringKey);
         }
 
-        /// <summary>
-        /// The full name of the type of the original exception.
-        /// </summary>
         public string UnexpectedExceptionType { get; private set; }
 
-        /// <summary>
-        /// The ToString() of the original exception (type, message, stack trace and inner exceptions).
-        /// </summary>
         public string UnexpectedExceptionToString { get; private set; }
 
         [SecurityPermission(SecurityAction.Demand, SerializationFormatter = true)]

@@ -3,9 +3,6 @@ using System.Runtime.Serialization;
 
 namespace VALNEVIK.AccountRight.API.Core.Base
 {
-    /// <summary>
-    /// No AccountRight installation serves the product version of the company file (answered with 501).
-    /// </summary>
     [Serializable]
     public class AccountRightNotInstalledException : AccountRightApiBaseException
     {

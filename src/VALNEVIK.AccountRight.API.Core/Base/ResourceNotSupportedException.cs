@@ -3,9 +3,6 @@ using System.Runtime.Serialization;
 
 namespace VALNEVIK.AccountRight.API.Core.Base
 {
-    /// <summary>
-    /// The requested resource is not available for the product version of the company file.
-    /// </summary>
     [Serializable]
     public class ResourceNotSupportedException : AccountRightApiBaseException
     {

@@ -3,9 +3,6 @@ using System.Runtime.Serialization;
 
 namespace VALNEVIK.AccountRight.API.Core.Base
 {
-    /// <summary>
-    /// The company file's server cannot be reached for the moment (answered with 503).
-    /// </summary>
     [Serializable]
     public class ServerTemporarilyUnavailableException : AccountRightApiBaseException
     {

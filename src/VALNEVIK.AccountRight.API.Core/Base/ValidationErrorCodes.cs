@@ -1,10 +1,5 @@
 namespace VALNEVIK.AccountRight.API.Core.Base
 {
-    /// <summary>
-    /// The codes of the errors the API returns. The value is the error's ErrorCode, the member name its Name and
-    /// the <see cref="MessageAttribute"/> its default message (see <see cref="ValidationCodeExtension"/>).
-    /// 0 is not a code: it is the ErrorCode of errors that have none.
-    /// </summary>
     public enum ValidationErrorCodes
     {
         // The request and its body

@@ -6,9 +6,6 @@ using System.Security.Permissions;
 
 namespace VALNEVIK.AccountRight.API.Core.Base
 {
-    /// <summary>
-    /// Thrown when a request fails validation; answered with 400 and the errors of its results.
-    /// </summary>
     [Serializable]
     public class ValidationException : Exception
     {

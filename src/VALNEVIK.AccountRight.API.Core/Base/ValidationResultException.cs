@@ -4,10 +4,6 @@ using System.Security.Permissions;
 
 namespace VALNEVIK.AccountRight.API.Core.Base
 {
-    /// <summary>
-    /// Thrown while reading a request body (e.g. by a converter) when a value is invalid; the model state keeps it
-    /// and the validation turns <see cref="ValidationResult"/> into the error of the field.
-    /// </summary>
     [Serializable]
     public class ValidationResultException : Exception
     {

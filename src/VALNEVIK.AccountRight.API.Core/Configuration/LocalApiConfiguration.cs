@@ -4,10 +4,6 @@ using System.Configuration;
 
 namespace VALNEVIK.AccountRight.API.Core.Configuration
 {
-    /// <summary>
-    /// <see cref="IApiConfiguration"/> read from the appSettings of the program's configuration file.
-    /// A missing or empty key gives the default of its setting.
-    /// </summary>
     public class LocalApiConfiguration : IApiConfiguration
     {
         private const string HomeNameKey = "HomeName";
@@ -51,9 +47,6 @@ namespace VALNEVIK.AccountRight.API.Core.Configuration
             return string.IsNullOrWhiteSpace(value) ? defaultValue : value.Trim();
         }
 
-        /// <summary>
-        /// Reads a map written "code=host;code=host" (codes compared without case).
-        /// </summary>
         private static IDictionary<string, string> ReadMap(string key)
         {
             var map = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);

@@ -5,9 +5,6 @@ using VALNEVIK.AccountRight.API.Core.Interfaces;
 
 namespace VALNEVIK.AccountRight.API.Core.DiscoveryHelpers
 {
-    /// <summary>
-    /// Finds the adapter assemblies beside the program's own build instead of in an AccountRight installation.
-    /// </summary>
     public class DeveloperAdapterDiscoveryHelper : LocalAdapterDiscoveryHelper
     {
         private const string AdapterAssembliesPattern = "VALNEVIK.AccountRight.API.Adapter*.dll";

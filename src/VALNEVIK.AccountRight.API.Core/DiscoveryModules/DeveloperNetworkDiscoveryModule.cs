@@ -5,9 +5,6 @@ using VALNEVIK.AccountRight.API.Core.Library;
 
 namespace VALNEVIK.AccountRight.API.Core.DiscoveryModules
 {
-    /// <summary>
-    /// As <see cref="NetworkDiscoveryModule"/>, with the adapters taken from the program's own build.
-    /// </summary>
     public class DeveloperNetworkDiscoveryModule : NetworkDiscoveryModule
     {
         protected override void RegisterDiscoveryHelper(ContainerBuilder builder)

@@ -7,10 +7,6 @@ using VALNEVIK.Huxley.Library.API;
 
 namespace VALNEVIK.AccountRight.API.Core.DiscoveryModules
 {
-    /// <summary>
-    /// Registrations of an API installed beside an AccountRight Server: those of a local installation, with the
-    /// company files served by the library service over the folder of the "NetworkLibraryPath" setting.
-    /// </summary>
     public class NetworkDiscoveryModule : LocalDiscoveryModule
     {
         private const string NetworkLibraryPathKey = "NetworkLibraryPath";

@@ -5,9 +5,6 @@ using VALNEVIK.AccountRight.API.Core.Base;
 
 namespace VALNEVIK.AccountRight.API.Core.Domain
 {
-    /// <summary>
-    /// The errors of a rejected request, returned as the response body.
-    /// </summary>
     [DataContract]
     public class ErrorList
     {

@@ -6,11 +6,6 @@ using VALNEVIK.AccountRight.API.Core.Interfaces.DTOs;
 
 namespace VALNEVIK.AccountRight.API.Core.Hosting
 {
-    /// <summary>
-    /// The context of one request. It stays in the main AppDomain: the proxies of the version AppDomains read it
-    /// through remoting. The paging and query parameters are those of <see cref="OriginalRequestUri"/>; the inline
-    /// count is reported by the repository that serves the request.
-    /// </summary>
     public class ApiRequestContext : MarshalByRefObject, IApiRequestContext
     {
         private const string TopParameterName = "$top";

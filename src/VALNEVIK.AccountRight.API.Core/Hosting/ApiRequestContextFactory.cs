@@ -2,9 +2,6 @@ using VALNEVIK.AccountRight.API.Core.Interfaces.DTOs;
 
 namespace VALNEVIK.AccountRight.API.Core.Hosting
 {
-    /// <summary>
-    /// Creates the request contexts of an installation.
-    /// </summary>
     public class ApiRequestContextFactory : IApiRequestContextFactory
     {
         private readonly InstallationContext _installationContext;

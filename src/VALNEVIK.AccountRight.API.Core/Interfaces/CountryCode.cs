@@ -1,8 +1,5 @@
 namespace VALNEVIK.AccountRight.API.Core.Interfaces
 {
-    /// <summary>
-    /// The country (compliance region) of a company file.
-    /// </summary>
     public enum CountryCode
     {
         UnknownCountryCode = 0,

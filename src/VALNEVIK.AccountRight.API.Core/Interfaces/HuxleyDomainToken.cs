@@ -1,14 +1,7 @@
 namespace VALNEVIK.AccountRight.API.Core.Interfaces
 {
-    /// <summary>
-    /// The AccountRight product versions served by the API; each one is served from its own AppDomain.
-    /// See <see cref="HuxleDomainTokenExtensions"/> for the product version of each token.
-    /// </summary>
     public enum HuxleyDomainToken
     {
-        /// <summary>
-        /// AccountRight 2013.0, served through the Version1 API.
-        /// </summary>
         V1API = 0,
         V2019_1,
         V2019_2,

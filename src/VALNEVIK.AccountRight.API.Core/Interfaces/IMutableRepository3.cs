@@ -2,9 +2,6 @@ using VALNEVIK.AccountRight.API.Core.Interfaces.DTOs;
 
 namespace VALNEVIK.AccountRight.API.Core.Interfaces
 {
-    /// <summary>
-    /// Saves and deletes entities of a company file, told about the operation that asks for it.
-    /// </summary>
     public interface IMutableRepository3<TCompanyFile, TEntity, TKey>
     {
         TEntity Save(TCompanyFile companyFile, OperationContext operationContext, TEntity entity);

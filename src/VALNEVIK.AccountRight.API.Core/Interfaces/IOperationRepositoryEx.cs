@@ -3,9 +3,6 @@ using VALNEVIK.AccountRight.API.Core.Interfaces.DTOs;
 
 namespace VALNEVIK.AccountRight.API.Core.Interfaces
 {
-    /// <summary>
-    /// An operation repository that also lists, reads and updates the results of its operation.
-    /// </summary>
     public interface IOperationRepositoryEx<TCompanyFile, TRequest, TResponse> : IOperationRepository<TCompanyFile, TRequest, TResponse>
     {
         PageResult<TResponse> GetRange(TCompanyFile companyFile, string requestUri);

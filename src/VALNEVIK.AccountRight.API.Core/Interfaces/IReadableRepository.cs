@@ -3,9 +3,6 @@ using System.Web.Http.OData.Query;
 
 namespace VALNEVIK.AccountRight.API.Core.Interfaces
 {
-    /// <summary>
-    /// Reads entities from a company file.
-    /// </summary>
     public interface IReadableRepository<TCompanyFile, TEntity, TKey>
     {
         TEntity Get(TCompanyFile companyFile, TKey id);

@@ -1,8 +1,5 @@
 namespace VALNEVIK.AccountRight.API.Core.Interfaces
 {
-    /// <summary>
-    /// Why an <see cref="InternalServerErrorException"/> was thrown.
-    /// </summary>
     public enum InternalServerErrorCode
     {
         CompanyFileCorrupted = 1,

@@ -4,9 +4,6 @@ using System.Runtime.Serialization;
 
 namespace VALNEVIK.AccountRight.API.Core.Interfaces
 {
-    /// <summary>
-    /// Thrown when a company file or the library service fails; answered with 500 Internal Server Error.
-    /// </summary>
     [Serializable]
     public class InternalServerErrorException : AccountRightApiBaseException
     {

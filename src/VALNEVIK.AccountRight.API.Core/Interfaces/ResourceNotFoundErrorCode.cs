@@ -1,8 +1,5 @@
 namespace VALNEVIK.AccountRight.API.Core.Interfaces
 {
-    /// <summary>
-    /// Why a <see cref="ResourceNotFoundException"/> was thrown.
-    /// </summary>
     public enum ResourceNotFoundErrorCode
     {
         ResourceNotFound = 1,

@@ -4,9 +4,6 @@ using System.Runtime.Serialization;
 
 namespace VALNEVIK.AccountRight.API.Core.Interfaces
 {
-    /// <summary>
-    /// Thrown when the resource or company file a request names does not exist; answered with 404 Not Found.
-    /// </summary>
     [Serializable]
     public class ResourceNotFoundException : AccountRightApiBaseException
     {

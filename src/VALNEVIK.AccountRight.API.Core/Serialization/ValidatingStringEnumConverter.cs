@@ -4,9 +4,6 @@ using Newtonsoft.Json.Converters;
 
 namespace VALNEVIK.AccountRight.API.Core.Serialization
 {
-    /// <summary>
-    /// Reads and writes enums by name, and refuses a value that names no member of the enum.
-    /// </summary>
     public class ValidatingStringEnumConverter : StringEnumConverter
     {
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)

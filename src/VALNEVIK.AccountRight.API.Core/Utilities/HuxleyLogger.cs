@@ -7,9 +7,6 @@ using VALNEVIK.AccountRight.API.Core.Utilities.Extensions;
 
 namespace VALNEVIK.AccountRight.API.Core.Utilities
 {
-    /// <summary>
-    /// Writes the Web API trace, the service log and the log of one request through NLog.
-    /// </summary>
     public class HuxleyLogger : ITraceWriter, IServiceLogWriter, IApiRequestLogWriter
     {
         private readonly INLogWrapper _logWriter;
@@ -19,9 +16,6 @@ namespace VALNEVIK.AccountRight.API.Core.Utilities
             _logWriter = logWriter;
         }
 
-        /// <summary>
-        /// The context of the request logged; its identifiers prefix every message when set.
-        /// </summary>
         public IApiRequestContext ApiRequestContext { get; set; }
 
         public void Trace(HttpRequestMessage request, string category, TraceLevel level, Action<TraceRecord> traceAction)

@@ -3,9 +3,6 @@ using System.Net.Http;
 
 namespace VALNEVIK.AccountRight.API.Core.Utilities
 {
-    /// <summary>
-    /// Writes log entries as "Name=Value" pairs separated by ';', the form the log indexer reads.
-    /// </summary>
     public static class SplunkFormatHelper
     {
         public static string Serialize(HttpRequestMessage request, string stage, string clientIp)
@@ -18,9 +15,6 @@ namespace VALNEVIK.AccountRight.API.Core.Utilities
                 "ClientIp", clientIp);
         }
 
-        /// <summary>
-        /// Joins names and values given in turn.
-        /// </summary>
         internal static string Format(params object[] namesAndValues)
         {
             var pairs = new List<string>();

@@ -3,9 +3,6 @@ using System.Runtime.Serialization;
 
 namespace VALNEVIK.AccountRight.API.Core.Controllers.Version0
 {
-    /// <summary>
-    /// A resource available in a company file, with its URI.
-    /// </summary>
     [DataContract]
     public class CompanyFileResource
     {

@@ -7,10 +7,6 @@ using VALNEVIK.AccountRight.API.Core.Interfaces;
 
 namespace VALNEVIK.AccountRight.API.Core.Domain.Exceptions
 {
-    /// <summary>
-    /// Thrown when the parameters of a request can't be served; answered with 400 and one error naming
-    /// the <see cref="ErrorCode"/> and the parameters concerned.
-    /// </summary>
     [Serializable]
     public class BadRequestException : AccountRightApiBaseException, IValidationException
     {
@@ -32,9 +28,6 @@ namespace VALNEVIK.AccountRight.API.Core.Domain.Exceptions
 
         public GenericBadRequestErrorCode ErrorCode { get; private set; }
 
-        /// <summary>
-        /// The names of the request parameters concerned.
-        /// </summary>
         public string[] paramNames { get; set; }
 
         public IEnumerable<IValidationResult> ValidationResults

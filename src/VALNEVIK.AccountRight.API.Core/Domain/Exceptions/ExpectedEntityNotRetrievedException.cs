@@ -4,9 +4,6 @@ using VALNEVIK.AccountRight.API.Core.Base;
 
 namespace VALNEVIK.AccountRight.API.Core.Domain.Exceptions
 {
-    /// <summary>
-    /// Thrown when the repository returns another entity than the one asked for by its UID.
-    /// </summary>
     [Serializable]
     public class ExpectedEntityNotRetrievedException : AccountRightApiBaseException
     {

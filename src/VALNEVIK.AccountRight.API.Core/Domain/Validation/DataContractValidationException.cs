@@ -7,9 +7,6 @@ using System.Security.Permissions;
 
 namespace VALNEVIK.AccountRight.API.Core.Domain.Validation
 {
-    /// <summary>
-    /// Thrown when an entity or request breaks the rules of its data contract; answered with 400 and one error per result.
-    /// </summary>
     [Serializable]
     public class DataContractValidationException : Exception
     {

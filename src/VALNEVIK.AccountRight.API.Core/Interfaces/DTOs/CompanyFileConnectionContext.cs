@@ -3,10 +3,6 @@ using System.Security.Claims;
 
 namespace VALNEVIK.AccountRight.API.Core.Interfaces.DTOs
 {
-    /// <summary>
-    /// What is needed to open a company file for a user: the file, its location, the credentials and, once
-    /// authenticated, the user's principal. Cached between requests and handed to the version AppDomain.
-    /// </summary>
     [Serializable]
     public class CompanyFileConnectionContext
     {
@@ -16,9 +12,6 @@ namespace VALNEVIK.AccountRight.API.Core.Interfaces.DTOs
 
         public string ConnectionString { get; set; }
 
-        /// <summary>
-        /// The full path of the company file.
-        /// </summary>
         public string DatabaseName { get; set; }
 
         public string ProductVersion { get; set; }
@@ -37,9 +30,6 @@ namespace VALNEVIK.AccountRight.API.Core.Interfaces.DTOs
 
         public Guid? HuxleyLoginSessionId { get; set; }
 
-        /// <summary>
-        /// The id under which the company file is published to API clients, or null when none is set.
-        /// </summary>
         public Guid? GetPublishedCompanyFileId()
         {
             return CompanyFileId == Guid.Empty ? (Guid?)null : CompanyFileId;

@@ -2,18 +2,12 @@ using System;
 
 namespace VALNEVIK.AccountRight.API.Core.Interfaces.DTOs
 {
-    /// <summary>
-    /// A company file of the library, as listed by GET /AccountRight/.
-    /// </summary>
     public class CompanyFileEntity
     {
         public Guid Id { get; set; }
 
         public string Name { get; set; }
 
-        /// <summary>
-        /// The path of the company file, relative to the library root.
-        /// </summary>
         public string LibraryPath { get; set; }
 
         public string ProductVersion { get; set; }

@@ -4,10 +4,6 @@ using VALNEVIK.AccountRight.API.Core.Hosting;
 
 namespace VALNEVIK.AccountRight.API.Core.Interfaces.DTOs
 {
-    /// <summary>
-    /// The context of one API request: who asks, for which company file, served by which version AppDomain,
-    /// and the paging and query parameters of the request.
-    /// </summary>
     public interface IApiRequestContext : IApiHostingConfiguration
     {
         Guid CorrelationId { get; set; }
@@ -38,25 +34,12 @@ namespace VALNEVIK.AccountRight.API.Core.Interfaces.DTOs
 
         CompanyFileConnectionContext ConnectionContext { get; set; }
 
-        /// <summary>
-        /// The $top parameter of the request, or null when absent.
-        /// </summary>
         int? TopUriParameter { get; }
 
-        /// <summary>
-        /// The $skip parameter of the request, or null when absent.
-        /// </summary>
         int? SkipUriParameter { get; }
 
-        /// <summary>
-        /// The inline count of a collection request: how many entities match its filter, whatever the paging. The
-        /// repository that serves the request reports it; null until then.
-        /// </summary>
         string InlineCountUriParameter { get; set; }
 
-        /// <summary>
-        /// The query parameters of the request handed to the repositories (name to value).
-        /// </summary>
         IDictionary<string, string> QueryParameters { get; }
 
         bool RestrictUnscoped { get; }

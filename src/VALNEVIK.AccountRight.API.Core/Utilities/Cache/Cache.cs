@@ -3,9 +3,6 @@ using System.Runtime.Caching;
 
 namespace VALNEVIK.AccountRight.API.Core.Utilities.Cache
 {
-    /// <summary>
-    /// The process-wide in-memory cache of the values of type T.
-    /// </summary>
     public class Cache<T> : ICache<T>
     {
         private static readonly Cache<T> Instance = new Cache<T>();

@@ -4,9 +4,6 @@ using VALNEVIK.AccountRight.API.Core.Utilities.Extensions;
 
 namespace VALNEVIK.AccountRight.API.Core.Utilities.Diagnostics
 {
-    /// <summary>
-    /// Times the operation run inside its using block and logs "operation took N milliseconds" when disposed.
-    /// </summary>
     public class StopwatchProfiling : IDisposable
     {
         private readonly IApiRequestLogWriter _logWriter;

@@ -4,9 +4,6 @@ using VALNEVIK.AccountRight.API.Core.Interfaces.DTOs;
 
 namespace VALNEVIK.AccountRight.API.Core.Utilities.Extensions
 {
-    /// <summary>
-    /// The log writer of one API request.
-    /// </summary>
     public interface IApiRequestLogWriter
     {
         IApiRequestContext ApiRequestContext { get; set; }
