@@ -6,6 +6,11 @@ namespace VALNEVIK.AccountRight.API.Core.Base
     [Serializable]
     public class AccountRightApiBaseException : Exception
     {
+        protected AccountRightApiBaseException(SerializationInfo info, StreamingContext context)
+            : base(info, context)
+        {
+        }
+
         public AccountRightApiBaseException(string message)
             : base(message)
         {
@@ -13,11 +18,6 @@ namespace VALNEVIK.AccountRight.API.Core.Base
 
         public AccountRightApiBaseException(string message, Exception innerException)
             : base(message, innerException)
-        {
-        }
-
-        protected AccountRightApiBaseException(SerializationInfo info, StreamingContext context)
-            : base(info, context)
         {
         }
     }

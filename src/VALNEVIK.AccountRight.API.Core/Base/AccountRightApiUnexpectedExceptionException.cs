@@ -7,21 +7,18 @@ namespace VALNEVIK.AccountRight.API.Core.Base
     [Serializable]
     public class AccountRightApiUnexpectedExceptionException : AccountRightApiBaseException
     {
-        private const string UnexpectedExceptionTypeKey = "UnexpectedExceptionType";
-        private const string UnexpectedExceptionToStringKey = "UnexpectedExceptionToString";
+        protected AccountRightApiUnexpectedExceptionException(SerializationInfo info, StreamingContext context)
+            : base(info, context)
+        {
+            UnexpectedExceptionType = info.GetString("UnexpectedExceptionType");
+            UnexpectedExceptionToString = info.GetString("UnexpectedExceptionToString");
+        }
 
         public AccountRightApiUnexpectedExceptionException(Exception inner)
             : base(inner.Message)
         {
             UnexpectedExceptionType = inner.GetType().FullName;
             UnexpectedExceptionToString = inner.ToString();
-        }
-
-        protected AccountRightApiUnexpectedExceptionException(SerializationInfo info, StreamingContext context)
-            : base(info, context)
-        {
-            UnexpectedExceptionType = info.GetString(UnexpectedExceptionTypeKey);
-            UnexpectedExceptionToString = info.GetString(UnexpectedExceptionToStringKey);
         }
 
         public string UnexpectedExceptionType { get; private set; }
@@ -32,8 +29,8 @@ namespace VALNEVIK.AccountRight.API.Core.Base
         public override void GetObjectData(SerializationInfo info, StreamingContext context)
         {
             base.GetObjectData(info, context);
-            info.AddValue(UnexpectedExceptionTypeKey, UnexpectedExceptionType);
-            info.AddValue(UnexpectedExceptionToStringKey, UnexpectedExceptionToString);
+            info.AddValue("UnexpectedExceptionType", UnexpectedExceptionType);
+            info.AddValue("UnexpectedExceptionToString", UnexpectedExceptionToString);
         }
 
         public override string ToString()

@@ -6,13 +6,13 @@ namespace VALNEVIK.AccountRight.API.Core.Base
     [Serializable]
     public class AccountRightNotInstalledException : AccountRightApiBaseException
     {
-        public AccountRightNotInstalledException()
-            : base("The version of AccountRight required by this company file is not installed on this server.")
+        protected AccountRightNotInstalledException(SerializationInfo info, StreamingContext context)
+            : base(info, context)
         {
         }
 
-        protected AccountRightNotInstalledException(SerializationInfo info, StreamingContext context)
-            : base(info, context)
+        public AccountRightNotInstalledException()
+            : base("The version of AccountRight required by this company file is not installed on this server.")
         {
         }
     }

@@ -8,6 +8,11 @@ namespace VALNEVIK.AccountRight.API.Core.Base
     {
         private const string DefaultMessage = "The requested resource is not supported by this company file's version of AccountRight.";
 
+        protected ResourceNotSupportedException(SerializationInfo info, StreamingContext context)
+            : base(info, context)
+        {
+        }
+
         public ResourceNotSupportedException()
             : base(DefaultMessage)
         {
@@ -15,11 +20,6 @@ namespace VALNEVIK.AccountRight.API.Core.Base
 
         public ResourceNotSupportedException(Exception inner)
             : base(DefaultMessage, inner)
-        {
-        }
-
-        protected ResourceNotSupportedException(SerializationInfo info, StreamingContext context)
-            : base(info, context)
         {
         }
     }

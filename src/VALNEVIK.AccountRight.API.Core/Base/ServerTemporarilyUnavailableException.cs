@@ -6,13 +6,13 @@ namespace VALNEVIK.AccountRight.API.Core.Base
     [Serializable]
     public class ServerTemporarilyUnavailableException : AccountRightApiBaseException
     {
-        public ServerTemporarilyUnavailableException(Exception inner)
-            : base("The server is temporarily unavailable, please try again later.", inner)
+        protected ServerTemporarilyUnavailableException(SerializationInfo info, StreamingContext context)
+            : base(info, context)
         {
         }
 
-        protected ServerTemporarilyUnavailableException(SerializationInfo info, StreamingContext context)
-            : base(info, context)
+        public ServerTemporarilyUnavailableException(Exception inner)
+            : base("The server is temporarily unavailable, please try again later.", inner)
         {
         }
     }

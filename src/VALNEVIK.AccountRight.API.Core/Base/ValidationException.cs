@@ -9,18 +9,16 @@ namespace VALNEVIK.AccountRight.API.Core.Base
     [Serializable]
     public class ValidationException : Exception
     {
-        private const string ValidationResultsKey = "ValidationResults";
+        protected ValidationException(SerializationInfo info, StreamingContext context)
+            : base(info, context)
+        {
+            ValidationResults = (ValidationResult[])info.GetValue("ValidationResults", typeof(ValidationResult[]));
+        }
 
         public ValidationException(IEnumerable<ValidationResult> validationResults)
             : base(CreateMessage(validationResults))
         {
             ValidationResults = validationResults.ToArray();
-        }
-
-        protected ValidationException(SerializationInfo info, StreamingContext context)
-            : base(info, context)
-        {
-            ValidationResults = (ValidationResult[])info.GetValue(ValidationResultsKey, typeof(ValidationResult[]));
         }
 
         public IEnumerable<ValidationResult> ValidationResults { get; private set; }
@@ -29,7 +27,7 @@ namespace VALNEVIK.AccountRight.API.Core.Base
         public override void GetObjectData(SerializationInfo info, StreamingContext context)
         {
             base.GetObjectData(info, context);
-            info.AddValue(ValidationResultsKey, ValidationResults.ToArray(), typeof(ValidationResult[]));
+            info.AddValue("ValidationResults", ValidationResults.ToArray(), typeof(ValidationResult[]));
         }
 
         private static string CreateMessage(IEnumerable<ValidationResult> validationResults)

@@ -7,12 +7,10 @@ namespace VALNEVIK.AccountRight.API.Core.Base
     [Serializable]
     public class ValidationResultException : Exception
     {
-        private const string ValidationResultKey = "ValidationResult";
-
         protected ValidationResultException(SerializationInfo info, StreamingContext context)
             : base(info, context)
         {
-            ValidationResult = (Error)info.GetValue(ValidationResultKey, typeof(Error));
+            ValidationResult = (Error)info.GetValue("ValidationResult", typeof(Error));
         }
 
         public Error ValidationResult { get; private set; }
@@ -21,7 +19,7 @@ namespace VALNEVIK.AccountRight.API.Core.Base
         public override void GetObjectData(SerializationInfo info, StreamingContext context)
         {
             base.GetObjectData(info, context);
-            info.AddValue(ValidationResultKey, ValidationResult, typeof(Error));
+            info.AddValue("ValidationResult", ValidationResult, typeof(Error));
         }
     }
 }

@@ -7,13 +7,13 @@ namespace VALNEVIK.AccountRight.API.Core.Interfaces
     [Serializable]
     public class InternalServerErrorException : AccountRightApiBaseException
     {
-        public InternalServerErrorException(InternalServerErrorCode errorCode)
-            : base(GetMessage(errorCode))
+        protected InternalServerErrorException(SerializationInfo info, StreamingContext context)
+            : base(info, context)
         {
         }
 
-        protected InternalServerErrorException(SerializationInfo info, StreamingContext context)
-            : base(info, context)
+        public InternalServerErrorException(InternalServerErrorCode errorCode)
+            : base(GetMessage(errorCode))
         {
         }
 

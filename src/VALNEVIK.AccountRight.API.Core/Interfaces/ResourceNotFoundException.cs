@@ -7,13 +7,13 @@ namespace VALNEVIK.AccountRight.API.Core.Interfaces
     [Serializable]
     public class ResourceNotFoundException : AccountRightApiBaseException
     {
-        public ResourceNotFoundException(ResourceNotFoundErrorCode errorCode)
-            : base(GetMessage(errorCode))
+        protected ResourceNotFoundException(SerializationInfo info, StreamingContext context)
+            : base(info, context)
         {
         }
 
-        protected ResourceNotFoundException(SerializationInfo info, StreamingContext context)
-            : base(info, context)
+        public ResourceNotFoundException(ResourceNotFoundErrorCode errorCode)
+            : base(GetMessage(errorCode))
         {
         }
 

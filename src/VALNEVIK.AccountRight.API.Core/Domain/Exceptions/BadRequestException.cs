@@ -10,20 +10,17 @@ namespace VALNEVIK.AccountRight.API.Core.Domain.Exceptions
     [Serializable]
     public class BadRequestException : AccountRightApiBaseException, IValidationException
     {
-        private const string ErrorCodeKey = "ErrorCode";
-        private const string ParamNamesKey = "ParamNames";
+        protected BadRequestException(SerializationInfo info, StreamingContext context)
+            : base(info, context)
+        {
+            ErrorCode = (GenericBadRequestErrorCode)info.GetInt32("ErrorCode");
+            paramNames = (string[])info.GetValue("ParamNames", typeof(string[]));
+        }
 
         public BadRequestException(int errorCode)
             : base(string.Format("Bad request: {0}.", (GenericBadRequestErrorCode)errorCode))
         {
             ErrorCode = (GenericBadRequestErrorCode)errorCode;
-        }
-
-        protected BadRequestException(SerializationInfo info, StreamingContext context)
-            : base(info, context)
-        {
-            ErrorCode = (GenericBadRequestErrorCode)info.GetInt32(ErrorCodeKey);
-            paramNames = (string[])info.GetValue(ParamNamesKey, typeof(string[]));
         }
 
         public GenericBadRequestErrorCode ErrorCode { get; private set; }
@@ -44,8 +41,8 @@ namespace VALNEVIK.AccountRight.API.Core.Domain.Exceptions
         public override void GetObjectData(SerializationInfo info, StreamingContext context)
         {
             base.GetObjectData(info, context);
-            info.AddValue(ErrorCodeKey, (int)ErrorCode);
-            info.AddValue(ParamNamesKey, paramNames, typeof(string[]));
+            info.AddValue("ErrorCode", (int)ErrorCode);
+            info.AddValue("ParamNames", paramNames, typeof(string[]));
         }
 
         private class BadRequestResult : IValidationResult

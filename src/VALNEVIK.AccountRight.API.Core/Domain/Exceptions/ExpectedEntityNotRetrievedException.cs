@@ -7,13 +7,13 @@ namespace VALNEVIK.AccountRight.API.Core.Domain.Exceptions
     [Serializable]
     public class ExpectedEntityNotRetrievedException : AccountRightApiBaseException
     {
-        public ExpectedEntityNotRetrievedException()
-            : base("The entity retrieved is not the one requested.")
+        protected ExpectedEntityNotRetrievedException(SerializationInfo info, StreamingContext context)
+            : base(info, context)
         {
         }
 
-        protected ExpectedEntityNotRetrievedException(SerializationInfo info, StreamingContext context)
-            : base(info, context)
+        public ExpectedEntityNotRetrievedException()
+            : base("The entity retrieved is not the one requested.")
         {
         }
     }

@@ -10,25 +10,22 @@ namespace VALNEVIK.AccountRight.API.Core.Domain.Validation
     [Serializable]
     public class DataContractValidationException : Exception
     {
-        private const string ErrorMessagesKey = "ErrorMessages";
-        private const string MemberNamesKey = "MemberNames";
+        protected DataContractValidationException(SerializationInfo info, StreamingContext context)
+            : base(info, context)
+        {
+            // DataAnnotations results are not serialisable: they travel as their messages and member names.
+            var errorMessages = (string[])info.GetValue("ErrorMessages", typeof(string[]));
+            var memberNames = (string[][])info.GetValue("MemberNames", typeof(string[][]));
+
+            ValidationResults = errorMessages
+                .Select((message, i) => new ValidationResult(message, memberNames[i]))
+                .ToList();
+        }
 
         public DataContractValidationException(IEnumerable<ValidationResult> validationResults)
             : base("The data contract validation failed.")
         {
             ValidationResults = validationResults.ToList();
-        }
-
-        protected DataContractValidationException(SerializationInfo info, StreamingContext context)
-            : base(info, context)
-        {
-            // DataAnnotations results are not serialisable: they travel as their messages and member names.
-            var errorMessages = (string[])info.GetValue(ErrorMessagesKey, typeof(string[]));
-            var memberNames = (string[][])info.GetValue(MemberNamesKey, typeof(string[][]));
-
-            ValidationResults = errorMessages
-                .Select((message, i) => new ValidationResult(message, memberNames[i]))
-                .ToList();
         }
 
         public IEnumerable<ValidationResult> ValidationResults { get; private set; }
@@ -37,8 +34,8 @@ namespace VALNEVIK.AccountRight.API.Core.Domain.Validation
         public override void GetObjectData(SerializationInfo info, StreamingContext context)
         {
             base.GetObjectData(info, context);
-            info.AddValue(ErrorMessagesKey, ValidationResults.Select(r => r.ErrorMessage).ToArray(), typeof(string[]));
-            info.AddValue(MemberNamesKey, ValidationResults.Select(r => r.MemberNames.ToArray()).ToArray(), typeof(string[][]));
+            info.AddValue("ErrorMessages", ValidationResults.Select(r => r.ErrorMessage).ToArray(), typeof(string[]));
+            info.AddValue("MemberNames", ValidationResults.Select(r => r.MemberNames.ToArray()).ToArray(), typeof(string[][]));
         }
     }
 }
