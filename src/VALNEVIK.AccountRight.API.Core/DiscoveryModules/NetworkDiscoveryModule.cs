@@ -2,7 +2,6 @@ using System.Configuration;
 using Autofac;
 using VALNEVIK.AccountRight.API.CompanyFileManager;
 using VALNEVIK.AccountRight.API.Core.Interfaces.DTOs;
-using VALNEVIK.AccountRight.API.Core.Library;
 using VALNEVIK.Huxley.Library.API;
 
 namespace VALNEVIK.AccountRight.API.Core.DiscoveryModules
