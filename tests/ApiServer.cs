@@ -1,5 +1,6 @@
 using System;
 using System.Net.Http;
+using System.Text;
 using System.Web.Http;
 using Autofac;
 using VALNEVIK.AccountRight.API.Core;
@@ -18,13 +19,24 @@ namespace VALNEVIK.AccountRight.API.Tests
             Action<ContainerBuilder> updateBuilder = null)
         {
             var config = new HttpConfiguration();
-            config.Configure(new ApiExecutionContext
-            {
-                InstallationContext = installationContext,
-                AuthenticationMode = AuthenticationMode.AuthHeader
-            }, updateBuilder);
+            config.Configure(new ApiExecutionContext { InstallationContext = installationContext }, updateBuilder);
 
             return new HttpClient(new HttpServer(config)) { BaseAddress = new Uri(Home) };
+        }
+
+        public static string Token(string username, string password)
+        {
+            return Convert.ToBase64String(Encoding.UTF8.GetBytes(username + ":" + password));
+        }
+
+        /// <summary>
+        /// A request of a company-file user, with the x-myobapi-cftoken header.
+        /// </summary>
+        public static HttpRequestMessage Request(HttpMethod method, string uri, string username = "Clerk", string password = "clerk-pass")
+        {
+            var request = new HttpRequestMessage(method, uri);
+            request.Headers.Add("x-myobapi-cftoken", Token(username, password));
+            return request;
         }
     }
 }

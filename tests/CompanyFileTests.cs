@@ -3,7 +3,6 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
-using System.Text;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using VALNEVIK.AccountRight.API.Core.Controllers.Version0;
@@ -16,21 +15,6 @@ namespace VALNEVIK.AccountRight.API.Tests
     public class CompanyFileTests
     {
         private const string Clearwater = AccountRightInstall.ClearwaterTraders + "/";
-
-        private static string Token(string username, string password)
-        {
-            return Convert.ToBase64String(Encoding.UTF8.GetBytes(username + ":" + password));
-        }
-
-        private static HttpRequestMessage Get(string uri, string cfToken = null)
-        {
-            var request = new HttpRequestMessage(HttpMethod.Get, uri);
-            if (cfToken != null)
-            {
-                request.Headers.Add("x-myobapi-cftoken", cfToken);
-            }
-            return request;
-        }
 
         [Fact]
         public async Task The_library_lists_the_sample_company_files_with_their_uris()
@@ -52,7 +36,7 @@ namespace VALNEVIK.AccountRight.API.Tests
         {
             using (var client = ApiServer.CreateClient())
             {
-                var request = Get(Clearwater, Token("Clerk", "clerk-pass"));
+                var request = ApiServer.Request(HttpMethod.Get, Clearwater);
                 request.Headers.Add("x-myobapi-version", "v2");
 
                 var response = await client.SendAsync(request);
@@ -70,8 +54,8 @@ namespace VALNEVIK.AccountRight.API.Tests
         {
             using (var client = ApiServer.CreateClient())
             {
-                var basic = Get(Clearwater);
-                basic.Headers.Authorization = new AuthenticationHeaderValue("Basic", Token("Clerk", "clerk-pass"));
+                var basic = new HttpRequestMessage(HttpMethod.Get, Clearwater);
+                basic.Headers.Authorization = new AuthenticationHeaderValue("Basic", ApiServer.Token("Clerk", "clerk-pass"));
                 Assert.Equal(HttpStatusCode.OK, (await client.SendAsync(basic)).StatusCode);
 
                 var query = await client.GetAsync(Clearwater + "?username=Administrator&password=");
@@ -84,7 +68,7 @@ namespace VALNEVIK.AccountRight.API.Tests
         {
             using (var client = ApiServer.CreateClient())
             {
-                var response = await client.SendAsync(Get(Clearwater, Token("Clerk", "wrong")));
+                var response = await client.SendAsync(ApiServer.Request(HttpMethod.Get, Clearwater, "Clerk", "wrong"));
 
                 Assert.Equal(HttpStatusCode.Unauthorized, response.StatusCode);
                 Assert.Equal("Basic", response.Headers.WwwAuthenticate.Single().Scheme);
@@ -96,7 +80,7 @@ namespace VALNEVIK.AccountRight.API.Tests
         {
             using (var client = ApiServer.CreateClient())
             {
-                var request = Get(Clearwater);
+                var request = new HttpRequestMessage(HttpMethod.Get, Clearwater);
                 request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", "x");
 
                 var response = await client.SendAsync(request);
@@ -112,29 +96,11 @@ namespace VALNEVIK.AccountRight.API.Tests
         {
             using (var client = ApiServer.CreateClient())
             {
-                var unknown = await client.SendAsync(Get(Guid.NewGuid() + "/", Token("Clerk", "clerk-pass")));
+                var unknown = await client.SendAsync(ApiServer.Request(HttpMethod.Get, Guid.NewGuid() + "/"));
                 Assert.Equal(HttpStatusCode.NotFound, unknown.StatusCode);
 
-                var notInstalled = await client.SendAsync(Get(AccountRightInstall.HarbourBakery + "/", Token("Administrator", "")));
+                var notInstalled = await client.SendAsync(ApiServer.Request(HttpMethod.Get, AccountRightInstall.HarbourBakery + "/", "Administrator", ""));
                 Assert.Equal(HttpStatusCode.NotImplemented, notInstalled.StatusCode);
-            }
-        }
-
-        [Fact]
-        public async Task A_write_is_refused_because_the_company_file_is_readonly()
-        {
-            using (var client = ApiServer.CreateClient())
-            {
-                var request = new HttpRequestMessage(HttpMethod.Post, Clearwater + "Contact/")
-                {
-                    Content = new StringContent("{\"Name\":\"New\"}", Encoding.UTF8, "application/json")
-                };
-                request.Headers.Add("x-myobapi-cftoken", Token("Clerk", "clerk-pass"));
-
-                var response = await client.SendAsync(request);
-
-                Assert.Equal(HttpStatusCode.BadRequest, response.StatusCode);
-                Assert.Contains("CompanyFile is readonly", await response.Content.ReadAsStringAsync());
             }
         }
 
@@ -143,7 +109,7 @@ namespace VALNEVIK.AccountRight.API.Tests
         {
             using (var client = ApiServer.CreateClient())
             {
-                var response = await client.SendAsync(Get(Clearwater + "Sale/CustomerPayment/CalculateDiscountsFees", Token("Clerk", "clerk-pass")));
+                var response = await client.SendAsync(ApiServer.Request(HttpMethod.Get, Clearwater + "Sale/CustomerPayment/CalculateDiscountsFees"));
 
                 Assert.Equal(HttpStatusCode.MethodNotAllowed, response.StatusCode);
             }

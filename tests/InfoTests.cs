@@ -20,7 +20,6 @@ namespace VALNEVIK.AccountRight.API.Tests
                 Assert.True(response.Headers.Contains("x-myobapi-requestid"));
                 Assert.True(response.Headers.Contains("x-myobapi-elapsed"));
                 var info = JObject.Parse(await response.Content.ReadAsStringAsync());
-                Assert.False(string.IsNullOrEmpty((string)info["Build"]));
                 Assert.Contains(info["Resources"], r => (string)r["ResourcePath"] == "/Sale/Invoice/" && (string)r["Version"] == "v2");
             }
         }

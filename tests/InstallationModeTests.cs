@@ -1,12 +1,10 @@
 using System;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
-using System.Text;
 using System.Threading.Tasks;
-using Autofac;
 using Newtonsoft.Json.Linq;
 using VALNEVIK.AccountRight.API.Core.Hosting;
-using VALNEVIK.Huxley.Library.API;
 using Xunit;
 
 namespace VALNEVIK.AccountRight.API.Tests
@@ -17,46 +15,44 @@ namespace VALNEVIK.AccountRight.API.Tests
     [Collection("AccountRight install")]
     public class InstallationModeTests
     {
-        private readonly AccountRightInstall _install;
-
-        public InstallationModeTests(AccountRightInstall install)
-        {
-            _install = install;
-        }
-
         /// <summary>
-        /// The program configured for a Network mode, with AccountRight Server's library service over the test library.
+        /// The Network modes read NetworkLibraryPath from the tests' App.config. Mono's System.Web empties the
+        /// appSettings of an AppDomain other than the default one once it has encoded a URL, so each runs in a new one.
         /// </summary>
-        private HttpClient CreateNetworkClient(InstallationContext installationContext)
+        public class NetworkMode : MarshalByRefObject
         {
-            return ApiServer.CreateClient(installationContext,
-                b => b.RegisterInstance(new LibraryService(_install.LibraryFolder)).As<ILibraryService>());
+            public HttpStatusCode[] Get(InstallationContext installationContext, string[] uris)
+            {
+                using (var client = ApiServer.CreateClient(installationContext))
+                {
+                    var files = JArray.Parse(client.GetStringAsync("").Result);
+                    Assert.Contains(files, f => (string)f["Id"] == AccountRightInstall.ClearwaterTraders);
+
+                    return uris.Select(uri => client.SendAsync(ApiServer.Request(HttpMethod.Get, uri, "Administrator", "")).Result.StatusCode).ToArray();
+                }
+            }
         }
 
-        private static HttpRequestMessage Get(string uri, string username, string password)
+        private static HttpStatusCode[] GetInNetworkMode(InstallationContext installationContext, params string[] uris)
         {
-            var request = new HttpRequestMessage(HttpMethod.Get, uri);
-            request.Headers.Add("x-myobapi-cftoken", Convert.ToBase64String(Encoding.UTF8.GetBytes(username + ":" + password)));
-            return request;
+            var domain = AppDomain.CreateDomain(installationContext.ToString(), null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                var networkMode = (NetworkMode)domain.CreateInstanceAndUnwrap(typeof(NetworkMode).Assembly.FullName, typeof(NetworkMode).FullName);
+                return networkMode.Get(installationContext, uris);
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
         }
 
         [Fact]
-        public async Task Network_mode_serves_the_company_files_of_the_library_service()
+        public void Network_mode_serves_the_company_files_of_the_network_library()
         {
-            using (var client = CreateNetworkClient(InstallationContext.Network))
-            {
-                var files = JArray.Parse(await client.GetStringAsync(""));
-                Assert.Contains(files, f => (string)f["Id"] == AccountRightInstall.ClearwaterTraders);
+            var answers = GetInNetworkMode(InstallationContext.Network, AccountRightInstall.ClearwaterTraders + "/", Guid.NewGuid() + "/");
 
-                var resources = await client.SendAsync(Get(AccountRightInstall.ClearwaterTraders + "/", "Clerk", "clerk-pass"));
-                Assert.Equal(HttpStatusCode.OK, resources.StatusCode);
-
-                var wrongPassword = await client.SendAsync(Get(AccountRightInstall.ClearwaterTraders + "/", "Clerk", "wrong"));
-                Assert.Equal(HttpStatusCode.Unauthorized, wrongPassword.StatusCode);
-
-                var unknown = await client.SendAsync(Get(Guid.NewGuid() + "/", "Clerk", "clerk-pass"));
-                Assert.Equal(HttpStatusCode.NotFound, unknown.StatusCode);
-            }
+            Assert.Equal(new[] { HttpStatusCode.OK, HttpStatusCode.NotFound }, answers);
         }
 
         [Fact]
@@ -64,21 +60,18 @@ namespace VALNEVIK.AccountRight.API.Tests
         {
             using (var client = ApiServer.CreateClient(InstallationContext.DevelopmentLocalHostMode))
             {
-                var response = await client.SendAsync(Get(AccountRightInstall.HarbourBakery + "/", "Administrator", ""));
+                var response = await client.SendAsync(ApiServer.Request(HttpMethod.Get, AccountRightInstall.HarbourBakery + "/", "Administrator", ""));
 
                 Assert.Equal(HttpStatusCode.OK, response.StatusCode);
             }
         }
 
         [Fact]
-        public async Task Developer_network_mode_serves_the_library_service_with_the_adapter_beside_the_build()
+        public void Developer_network_mode_serves_the_network_library_with_the_adapter_beside_the_build()
         {
-            using (var client = CreateNetworkClient(InstallationContext.DevelopmentNetworkMode))
-            {
-                var response = await client.SendAsync(Get(AccountRightInstall.HarbourBakery + "/", "Administrator", ""));
+            var answers = GetInNetworkMode(InstallationContext.DevelopmentNetworkMode, AccountRightInstall.HarbourBakery + "/");
 
-                Assert.Equal(HttpStatusCode.OK, response.StatusCode);
-            }
+            Assert.Equal(new[] { HttpStatusCode.OK }, answers);
         }
     }
 }

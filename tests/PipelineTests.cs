@@ -1,8 +1,11 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Threading.Tasks;
+using Autofac;
 using Newtonsoft.Json.Linq;
+using VALNEVIK.AccountRight.API.Core.Configuration;
 using Xunit;
 
 namespace VALNEVIK.AccountRight.API.Tests
@@ -70,6 +73,38 @@ namespace VALNEVIK.AccountRight.API.Tests
                 Assert.Equal("http://example.com", response.Headers.GetValues("Access-Control-Allow-Origin").Single());
                 Assert.Equal("GET", response.Headers.GetValues("Access-Control-Allow-Methods").Single());
             }
+        }
+    
+        [Fact]
+        public async Task With_https_only_an_http_request_is_refused()
+        {
+            using (var client = ApiServer.CreateClient(updateBuilder: b => b.RegisterInstance(new HttpsOnlyConfiguration()).As<IApiConfiguration>()))
+            {
+                var response = await client.GetAsync("Info");
+
+                Assert.Equal(HttpStatusCode.BadRequest, response.StatusCode);
+                Assert.Contains("HTTPS", await response.Content.ReadAsStringAsync());
+            }
+        }
+
+        /// <summary>
+        /// The settings of App.config with HttpsOnly set: a test can't change the appSettings of its own run.
+        /// </summary>
+        private class HttpsOnlyConfiguration : IApiConfiguration
+        {
+            public bool HttpsOnly => true;
+
+            public string HomeName => "AccountRight";
+
+            public string PublicAddressServer => string.Empty;
+
+            public int PublicAddressPort => 0;
+
+            public string InternalAddressServer => string.Empty;
+
+            public IDictionary<string, string> DataCentreMap => new Dictionary<string, string>();
+
+            public IDictionary<string, string> DataCentreInternalMap => new Dictionary<string, string>();
         }
     }
 }

@@ -1,14 +1,22 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
+using System.Text;
+using System.Threading.Tasks;
+using System.Web.Http;
 using Newtonsoft.Json.Linq;
 using VALNEVIK.AccountRight.API.Adapter;
+using VALNEVIK.AccountRight.API.Core;
+using VALNEVIK.AccountRight.API.Core.Configuration;
 using VALNEVIK.AccountRight.API.Core.Controllers;
 using VALNEVIK.AccountRight.API.Core.Controllers.Version2;
 using VALNEVIK.AccountRight.API.Core.Domain.Validation;
+using VALNEVIK.AccountRight.API.Core.DomainMgmt;
 using VALNEVIK.AccountRight.API.Core.Hosting;
 using VALNEVIK.AccountRight.API.Core.Interfaces;
 using VALNEVIK.AccountRight.API.Core.Interfaces.DTOs;
+using VALNEVIK.AccountRight.API.Core.Utilities.Extensions;
 using VALNEVIK.AccountRight.API.Examples;
 using Xunit;
 using ValidationException = VALNEVIK.AccountRight.API.Core.Base.ValidationException;
@@ -17,7 +25,8 @@ namespace VALNEVIK.AccountRight.API.Tests
 {
     /// <summary>
     /// Writes behind the licence check (which refuses every write over HTTP): the proxies the controllers use, built
-    /// as the version AppDomain builds them, with the adapter's repositories on a copy of a sample company file.
+    /// as the version AppDomain builds them, and an operation controller whose proxy the version AppDomain builds, with
+    /// the adapter's repositories on a copy of a sample company file.
     /// </summary>
     [Collection("AccountRight install")]
     public class ProxyTests : IDisposable
@@ -95,19 +104,32 @@ namespace VALNEVIK.AccountRight.API.Tests
         }
 
         [Fact]
-        public void The_operation_calculates_the_discount_of_a_payment_and_refuses_an_invalid_request()
+        public async Task The_operation_controller_posts_to_the_adapters_operation_in_the_version_appdomain()
         {
-            var proxy = new OperationControllerProxy<CalculateDiscountsFeesRequest, CalculateDiscountsFeesResponse>(_context, _open, new CalculateDiscountsFeesRepository());
-            var uri = new Uri(CompanyFile + "Sale/CustomerPayment/CalculateDiscountsFees");
+            var configuration = new HttpConfiguration();
+            configuration.Configure(new ApiExecutionContext { InstallationContext = InstallationContext.HostedOnLocalhost });
+            using (var scope = configuration.DependencyResolver.BeginScope())
+            {
+                _context.ConnectionContext = new CompanyFileConnectionContext { DatabaseName = _path, Username = "Clerk", Password = "clerk-pass" };
+                Func<string, CustomerPaymentController> post = body => new CustomerPaymentController((IApiConfiguration)scope.GetService(typeof(IApiConfiguration)), _context,
+                    (IHuxleyDomainManager)scope.GetService(typeof(IHuxleyDomainManager)), (IApiRequestLogWriter)scope.GetService(typeof(IApiRequestLogWriter)))
+                {
+                    Configuration = configuration,
+                    Request = new HttpRequestMessage(HttpMethod.Post, CompanyFile + "Sale/CustomerPayment/CalculateDiscountsFees")
+                    {
+                        Content = new StringContent(body, Encoding.UTF8, "application/json")
+                    }
+                };
 
-            var response = JObject.Parse(proxy.Process(uri, "{\"Invoice\":{\"UID\":\"" + Invoice101 + "\"},\"PaymentDate\":\"2019-07-08\"}", true, EntityFormat.JSON));
+                var response = JObject.Parse(await (await post("{\"Invoice\":{\"UID\":\"" + Invoice101 + "\"},\"PaymentDate\":\"2019-07-08\"}").Post()).Content.ReadAsStringAsync());
 
-            Assert.Equal(27.50m, (decimal)response["Discount"]);
-            Assert.Equal(1072.50m, (decimal)response["BalanceDue"]);
-            Assert.Equal(CompanyFile + "Sale/Invoice/" + Invoice101, (string)response["Invoice"]["URI"]);
-            Assert.Throws<ValidationException>(() => proxy.Process(uri, "", true, EntityFormat.JSON));
-            var invalid = Assert.Throws<DataContractValidationException>(() => proxy.Process(uri, "{\"PaymentDate\":\"2019-07-08\"}", true, EntityFormat.JSON));
-            Assert.Equal("Invoice", invalid.ValidationResults.Single().MemberNames.Single());
+                Assert.Equal(27.50m, (decimal)response["Discount"]);
+                Assert.Equal(1072.50m, (decimal)response["BalanceDue"]);
+                Assert.Equal(CompanyFile + "Sale/Invoice/" + Invoice101, (string)response["Invoice"]["URI"]);
+                await Assert.ThrowsAsync<ValidationException>(() => post("").Post());
+                var invalid = await Assert.ThrowsAsync<DataContractValidationException>(() => post("{\"PaymentDate\":\"2019-07-08\"}").Post());
+                Assert.Equal("Invoice", invalid.ValidationResults.Single().MemberNames.Single());
+            }
         }
 
         [Fact]

@@ -33,7 +33,7 @@ namespace VALNEVIK.AccountRight.API.Tests
             }
 
             ApiSelfHost.Stop();
-            Assert.True(host.Wait(TimeSpan.FromSeconds(30)));
+            Assert.Same(host, await Task.WhenAny(host, Task.Delay(TimeSpan.FromSeconds(30))));
         }
     }
 }
