@@ -3,6 +3,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Threading.Tasks;
+using Microsoft.Win32;
 using Newtonsoft.Json.Linq;
 using VALNEVIK.AccountRight.API.Core.Hosting;
 using Xunit;
@@ -33,17 +34,26 @@ namespace VALNEVIK.AccountRight.API.Tests
             }
         }
 
+        /// <summary>
+        /// Without the local library's registry value, so that only NetworkLibraryPath names a library.
+        /// </summary>
         private static HttpStatusCode[] GetInNetworkMode(InstallationContext installationContext, params string[] uris)
         {
             var domain = AppDomain.CreateDomain(installationContext.ToString(), null, AppDomain.CurrentDomain.SetupInformation);
-            try
+            using (var server = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\VALNEVIK\HuxleyServer", true))
             {
-                var networkMode = (NetworkMode)domain.CreateInstanceAndUnwrap(typeof(NetworkMode).Assembly.FullName, typeof(NetworkMode).FullName);
-                return networkMode.Get(installationContext, uris);
-            }
-            finally
-            {
-                AppDomain.Unload(domain);
+                var libraryRoot = server.GetValue("LibraryRoot");
+                server.DeleteValue("LibraryRoot");
+                try
+                {
+                    var networkMode = (NetworkMode)domain.CreateInstanceAndUnwrap(typeof(NetworkMode).Assembly.FullName, typeof(NetworkMode).FullName);
+                    return networkMode.Get(installationContext, uris);
+                }
+                finally
+                {
+                    server.SetValue("LibraryRoot", libraryRoot);
+                    AppDomain.Unload(domain);
+                }
             }
         }
 
