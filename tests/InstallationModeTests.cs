@@ -4,7 +4,6 @@ using System.Net;
 using System.Net.Http;
 using System.Threading.Tasks;
 using Microsoft.Win32;
-using Newtonsoft.Json.Linq;
 using VALNEVIK.AccountRight.API.Core.Hosting;
 using Xunit;
 
@@ -22,14 +21,15 @@ namespace VALNEVIK.AccountRight.API.Tests
         /// </summary>
         public class NetworkMode : MarshalByRefObject
         {
-            public HttpStatusCode[] Get(InstallationContext installationContext, string[] uris)
+            /// <summary>
+            /// The status and body of each answer, through one configuration: it reads the setting with the first request.
+            /// </summary>
+            public string[] Get(InstallationContext installationContext, string[] uris)
             {
                 using (var client = ApiServer.CreateClient(installationContext))
                 {
-                    var files = JArray.Parse(client.GetStringAsync("").Result);
-                    Assert.Contains(files, f => (string)f["Id"] == AccountRightInstall.ClearwaterTraders);
-
-                    return uris.Select(uri => client.SendAsync(ApiServer.Request(HttpMethod.Get, uri, "Administrator", "")).Result.StatusCode).ToArray();
+                    return uris.Select(uri => client.SendAsync(ApiServer.Request(HttpMethod.Get, uri, "Administrator", "")).Result)
+                        .Select(response => (int)response.StatusCode + " " + response.Content.ReadAsStringAsync().Result).ToArray();
                 }
             }
         }
@@ -37,7 +37,7 @@ namespace VALNEVIK.AccountRight.API.Tests
         /// <summary>
         /// Without the local library's registry value, so that only NetworkLibraryPath names a library.
         /// </summary>
-        private static HttpStatusCode[] GetInNetworkMode(InstallationContext installationContext, params string[] uris)
+        private static string[] GetInNetworkMode(InstallationContext installationContext, params string[] uris)
         {
             var domain = AppDomain.CreateDomain(installationContext.ToString(), null, AppDomain.CurrentDomain.SetupInformation);
             using (var server = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\VALNEVIK\HuxleyServer", true))
@@ -60,9 +60,11 @@ namespace VALNEVIK.AccountRight.API.Tests
         [Fact]
         public void Network_mode_serves_the_company_files_of_the_network_library()
         {
-            var answers = GetInNetworkMode(InstallationContext.Network, AccountRightInstall.ClearwaterTraders + "/", Guid.NewGuid() + "/");
+            var answers = GetInNetworkMode(InstallationContext.Network, "", AccountRightInstall.ClearwaterTraders + "/", Guid.NewGuid() + "/");
 
-            Assert.Equal(new[] { HttpStatusCode.OK, HttpStatusCode.NotFound }, answers);
+            Assert.Contains(AccountRightInstall.ClearwaterTraders, answers[0]);
+            Assert.StartsWith("200 ", answers[1]);
+            Assert.StartsWith("404 ", answers[2]);
         }
 
         [Fact]
@@ -81,7 +83,7 @@ namespace VALNEVIK.AccountRight.API.Tests
         {
             var answers = GetInNetworkMode(InstallationContext.DevelopmentNetworkMode, AccountRightInstall.HarbourBakery + "/");
 
-            Assert.Equal(new[] { HttpStatusCode.OK }, answers);
+            Assert.StartsWith("200 ", answers[0]);
         }
     }
 }
