@@ -44,6 +44,7 @@ namespace VALNEVIK.AccountRight.API.Tests
             {
                 var libraryRoot = server.GetValue("LibraryRoot");
                 server.DeleteValue("LibraryRoot");
+                server.Flush();
                 try
                 {
                     var networkMode = (NetworkMode)domain.CreateInstanceAndUnwrap(typeof(NetworkMode).Assembly.FullName, typeof(NetworkMode).FullName);
