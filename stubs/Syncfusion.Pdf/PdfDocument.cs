@@ -39,7 +39,7 @@ namespace Syncfusion.Pdf
         }
 
         /// <summary>
-        /// Closes the document; <paramref name="completely"/> also frees its pages.
+        /// Closes the document; <paramref name="completely"/> also frees its _pages.
         /// </summary>
         public void Close(bool completely)
         {
@@ -51,20 +51,18 @@ namespace Syncfusion.Pdf
 
         private byte[] Write()
         {
-            var pages = _pages;
-
             // Objects: 1 catalog, 2 page tree, 3 font, then a page and its content stream for each page.
             var objects = new List<string>
             {
                 "<< /Type /Catalog /Pages 2 0 R >>",
                 string.Format("<< /Type /Pages /Kids [{0}] /Count {1} >>",
-                    string.Join(" ", pages.Select((p, i) => string.Format("{0} 0 R", 4 + (2 * i)))), pages.Count),
+                    string.Join(" ", _pages.Select((p, i) => string.Format("{0} 0 R", 4 + (2 * i)))), _pages.Count),
                 "<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica /Encoding /WinAnsiEncoding >>"
             };
 
-            for (var i = 0; i < pages.Count; i++)
+            for (var i = 0; i < _pages.Count; i++)
             {
-                var page = pages[i];
+                var page = _pages[i];
                 var stream = PageContent(page);
                 objects.Add(string.Format(CultureInfo.InvariantCulture,
                     "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 {0:0.##} {1:0.##}] /Resources << /Font << /F1 3 0 R >> >> /Contents {2} 0 R >>",
