@@ -39,7 +39,7 @@ namespace Syncfusion.Pdf
         }
 
         /// <summary>
-        /// Closes the document; <paramref name="completely"/> also frees its _pages.
+        /// Closes the document; <paramref name="completely"/> also frees its pages.
         /// </summary>
         public void Close(bool completely)
         {
