@@ -1,8 +1,12 @@
+using System.IO;
 using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
+using System.Text;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
+using VALNEVIK.AccountRight.API.Core.Formatters;
+using VALNEVIK.AccountRight.API.Examples;
 using Xunit;
 
 namespace VALNEVIK.AccountRight.API.Tests
@@ -38,6 +42,10 @@ namespace VALNEVIK.AccountRight.API.Tests
                 var html = await client.SendAsync(request);
                 Assert.Equal("text/html", html.Content.Headers.ContentType.MediaType);
                 Assert.Contains("<table", await html.Content.ReadAsStringAsync());
+
+                var invoice = new MemoryStream();
+                new Invoice { CustomerName = "Bread & Butter <Wholesale>" }.ToHtml(invoice);
+                Assert.Contains("<td>Bread &amp; Butter &lt;Wholesale&gt;</td>", Encoding.UTF8.GetString(invoice.ToArray()));
             }
         }
     }

@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Reflection;
 using System.Text;
 
@@ -15,7 +16,7 @@ namespace VALNEVIK.AccountRight.API.Core.Formatters
         {
             string docType = @"<style type = ""text/css""> 
     .tableStyle { border: solid 3 white; font-family:Arial; } 
-    th.header { background-color:#D3D3D3 }
+    tr.headerStyle { background-color:#D3D3D3 }
     tr.rowStyle { background-color:#B2B2B2; border: solid 1 black; }
     tr.alternate { background-color:#6B6B6B; border: solid 1 black; }
 </style>";
@@ -28,7 +29,8 @@ namespace VALNEVIK.AccountRight.API.Core.Formatters
 
             docType += enumerable.ToHtmlTable(itemType, "tableStyle", "headerStyle", "rowStyle", "alternate");
 
-            writeStream.Write(Encoding.ASCII.GetBytes(docType), 0, docType.Length);
+            var bytes = Encoding.UTF8.GetBytes(docType);
+            writeStream.Write(bytes, 0, bytes.Length);
             writeStream.Flush();
         }
 
@@ -74,7 +76,7 @@ namespace VALNEVIK.AccountRight.API.Core.Formatters
 
             if (_this is string || !_this.GetType().IsClass)
             {
-                sb.Append(_this);
+                sb.Append(WebUtility.HtmlEncode(_this.ToString()));
             }
             else
             {
@@ -168,11 +170,11 @@ namespace VALNEVIK.AccountRight.API.Core.Formatters
 
         private static string ToInnerHtml(this object _this)
         {
-            string htmlResult = _this as string;
+            string htmlResult = WebUtility.HtmlEncode(_this as string);
 
             if (!(_this is string))
             {
-                htmlResult = (_this as IEnumerable).Maybe(a => ToHtmlTable(a)) ?? _this.Maybe(a => a.ToString(), string.Empty);
+                htmlResult = (_this as IEnumerable).Maybe(a => ToHtmlTable(a)) ?? WebUtility.HtmlEncode(_this.Maybe(a => a.ToString(), string.Empty));
             }
 
             return htmlResult;

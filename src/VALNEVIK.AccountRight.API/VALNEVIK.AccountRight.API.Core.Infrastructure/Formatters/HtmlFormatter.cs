@@ -6,6 +6,7 @@ using System.Net;
 using System.Net.Http;
 using System.Net.Http.Formatting;
 using System.Net.Http.Headers;
+using System.Text;
 using System.Threading.Tasks;
 
 #endregion
@@ -20,6 +21,7 @@ namespace VALNEVIK.AccountRight.API.Core.Formatters
         public HtmlFormatter()
         {
             SupportedMediaTypes.Add(new MediaTypeHeaderValue("text/html"));
+            SupportedEncodings.Add(new UTF8Encoding(false));
         }
 
         public override Task WriteToStreamAsync(Type type, object value, Stream writeStream, HttpContent content, TransportContext transportContext)
@@ -33,7 +35,7 @@ namespace VALNEVIK.AccountRight.API.Core.Formatters
 
         public override bool CanReadType(Type type)
         {
-            return true;
+            return false;
         }
 
         public override bool CanWriteType(Type type)
