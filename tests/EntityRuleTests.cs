@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
+using System.Runtime.Serialization;
 using System.Security.Claims;
 using System.Web.Http;
 using System.Web.Http.Routing;
@@ -9,8 +10,11 @@ using System.Xml;
 using VALNEVIK.AccountRight.API.Core;
 using VALNEVIK.AccountRight.API.Core.Auth;
 using VALNEVIK.AccountRight.API.Core.Controllers;
+using VALNEVIK.AccountRight.API.Core.Controllers.Version2;
+using VALNEVIK.AccountRight.API.Core.Extensions;
 using VALNEVIK.AccountRight.API.Core.Hosting;
 using VALNEVIK.AccountRight.API.Core.Utilities.Extensions;
+using VALNEVIK.AccountRight.API.Examples;
 using Xunit;
 
 namespace VALNEVIK.AccountRight.API.Tests
@@ -57,6 +61,23 @@ namespace VALNEVIK.AccountRight.API.Tests
                 url.RewriteUrlLink(context, "CompanyRoute", new { prefix = (string)null, controller = "Company", id }, null));
             Assert.Equal("http://syd.example.com:8443/AccountRight/" + AccountRightInstall.ClearwaterTraders + "/Sale/Invoice/" + id,
                 url.RewriteUrlLink(context, "InvoiceRoute", new { controller = string.Empty, id }, "SYD"));
+
+            var statement = new Statement { Invoices = new List<InvoiceLink> { new InvoiceLink { UID = Guid.Parse(id) } } };
+            EntityUriHelper.UpdateBaseLinkUri(statement, context, url, null);
+            Assert.Equal("http://api.example.com:8443/AccountRight/" + AccountRightInstall.ClearwaterTraders + "/Sale/Invoice/" + id, statement.Invoices[0].Uri.AbsoluteUri);
+        }
+
+        [DataContract]
+        private class Statement
+        {
+            public IList<InvoiceLink> Invoices { get; set; }
+        }
+
+        [Fact]
+        public void A_tiff_is_known_by_its_byte_order_and_42()
+        {
+            Assert.Equal("image/tiff", new byte[] { 73, 73, 42, 0, 8, 0, 0, 0 }.GetMimeType());
+            Assert.Equal("image/tiff", new byte[] { 77, 77, 0, 42, 0, 0, 0, 8 }.GetMimeType());
         }
 
         [Fact]

@@ -54,8 +54,8 @@ namespace VALNEVIK.AccountRight.API.Core.Controllers.Version2
                     // Any lists inside the object, like SaleItemBill{Lines : IList<SaleItemBillLine>)
                 else if (property.PropertyType.IsGenericType && property.PropertyType.GetGenericTypeDefinition() == typeof (IList<>))
                 {
-                    var items = (IList<object>) property.GetValue(entity);
-                    foreach (var item in (items ?? new object[] {}).Where(obj => obj != null))
+                    var items = (IList) property.GetValue(entity);
+                    foreach (var item in (items ?? new object[] {}).Cast<object>().Where(obj => obj != null))
                         UpdateBaseLinkUri(item, configuration, url, dataCentreLocationCode);
                 }
                 else if (property.PropertyType.IsGenericType && property.PropertyType.GetGenericTypeDefinition() == typeof (IEnumerable<>))

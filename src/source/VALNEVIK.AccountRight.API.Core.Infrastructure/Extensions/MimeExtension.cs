@@ -14,8 +14,8 @@ namespace VALNEVIK.AccountRight.API.Core.Extensions
                 new Tuple<byte[], string>(new byte[] { 71, 73, 70, 56, 57, 97 }, "image/gif"),
                 new Tuple<byte[], string>(new byte[] { 255, 216, 255 }, "image/jpeg"),
                 new Tuple<byte[], string>(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 }, "image/png"),
-                new Tuple<byte[], string>(new byte[] { 73, 73, 66 }, "image/tiff"),
-                new Tuple<byte[], string>(new byte[] { 77, 77, 66 }, "image/tiff")
+                new Tuple<byte[], string>(new byte[] { 73, 73, 42, 0 }, "image/tiff"),
+                new Tuple<byte[], string>(new byte[] { 77, 77, 0, 42 }, "image/tiff")
             };
 
             if (data != null)
