@@ -6,6 +6,8 @@ using System.Threading.Tasks;
 using Autofac;
 using Newtonsoft.Json.Linq;
 using VALNEVIK.AccountRight.API.Core.Configuration;
+using VALNEVIK.AccountRight.API.Core.Hosting;
+using VALNEVIK.AccountRight.API.Core.Utilities.Extensions;
 using Xunit;
 
 namespace VALNEVIK.AccountRight.API.Tests
@@ -45,6 +47,17 @@ namespace VALNEVIK.AccountRight.API.Tests
                 Assert.Equal(HttpStatusCode.Unauthorized, response.StatusCode);
                 Assert.Equal("Basic", response.Headers.WwwAuthenticate.Single().Scheme);
             }
+        }
+
+        [Fact]
+        public void The_log_of_a_request_with_query_credentials_leaves_out_the_password()
+        {
+            var request = new HttpRequestMessage(HttpMethod.Get, ApiServer.Home + CompanyFileId + "/?username=Administrator&password=s3cret&$top=1");
+
+            var logged = request.Serialize(new ApiRequestContext(InstallationContext.HostedOnLocalhost) { Username = "Administrator" }, "GateExit");
+
+            Assert.Contains("Username=Administrator", logged);
+            Assert.Contains("?username=Administrator&password=***&$top=1", logged);
         }
 
         [Fact]

@@ -1,10 +1,13 @@
 using System.Collections.Generic;
 using System.Net.Http;
+using System.Text.RegularExpressions;
 
 namespace VALNEVIK.AccountRight.API.Core.Utilities
 {
     public static class SplunkFormatHelper
     {
+        private static readonly Regex PasswordParameter = new Regex(@"(?<=[?&]password=)[^&#]*", RegexOptions.IgnoreCase);
+
         public static string Serialize(HttpRequestMessage request, string stage, string clientIp)
         {
             return Format(
@@ -21,7 +24,7 @@ namespace VALNEVIK.AccountRight.API.Core.Utilities
             for (var i = 0; i + 1 < namesAndValues.Length; i += 2)
             {
                 var value = namesAndValues[i + 1] == null ? string.Empty : namesAndValues[i + 1].ToString();
-                pairs.Add(namesAndValues[i] + "=" + value);
+                pairs.Add(namesAndValues[i] + "=" + PasswordParameter.Replace(value, "***"));
             }
 
             return string.Join(";", pairs);
