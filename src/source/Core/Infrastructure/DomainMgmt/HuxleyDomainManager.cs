@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -21,12 +22,12 @@ namespace VALNEVIK.AccountRight.API.Core.DomainMgmt
         private readonly IDiscoveryHelper _discoveryHelper;
 
         private readonly IDictionary<HuxleyDomainToken, AppDomain> _appDomains =
-            new Dictionary<HuxleyDomainToken, AppDomain>();
+            new ConcurrentDictionary<HuxleyDomainToken, AppDomain>();
 
         private readonly object _lockDomains = new object();
 
         private readonly IDictionary<HuxleyDomainToken, ProxyFactory> _proxyFactories =
-            new Dictionary<HuxleyDomainToken, ProxyFactory>();
+            new ConcurrentDictionary<HuxleyDomainToken, ProxyFactory>();
 
         private readonly object _lockFactories = new object();
 
@@ -63,15 +64,23 @@ namespace VALNEVIK.AccountRight.API.Core.DomainMgmt
 
                 var domain = AppDomain.CreateDomain(token.ToString(), null, appDomainSetup);
                 
-                var assemblyResolverPath = Path.GetFullPath(new Uri(typeof(AssemblyResolver).Assembly.CodeBase).LocalPath);
-                var assemblyResolverType = typeof(AssemblyResolver).FullName;
+                try
+                {
+                    var assemblyResolverPath = Path.GetFullPath(new Uri(typeof(AssemblyResolver).Assembly.CodeBase).LocalPath);
+                    var assemblyResolverType = typeof(AssemblyResolver).FullName;
 
-                var assemblyResolver = (AssemblyResolver)domain.CreateInstanceFrom(
-                    assemblyResolverPath, assemblyResolverType).Unwrap();
+                    var assemblyResolver = (AssemblyResolver)domain.CreateInstanceFrom(
+                        assemblyResolverPath, assemblyResolverType).Unwrap();
 
-                assemblyResolver.SearchPaths = new[] { _discoveryHelper.PrivateBinPath(token) };
+                    assemblyResolver.SearchPaths = new[] { _discoveryHelper.PrivateBinPath(token) };
 
-                InitialiseDomain(domain, token);
+                    InitialiseDomain(domain, token);
+                }
+                catch
+                {
+                    AppDomain.Unload(domain);
+                    throw;
+                }
 
                 _appDomains.Add(token, domain);
 
