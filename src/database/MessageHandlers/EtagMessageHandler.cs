@@ -29,12 +29,13 @@ namespace VALNEVIK.AccountRight.API.Core.MessageHandlers
                     {
                         if (entityTag.Tag == response.Headers.ETag.Maybe(h => h.Tag))
                         {
+                            response.Dispose();
                             return request.CreateResponse(HttpStatusCode.NotModified);
                         }
                     }
                 }
 
-                if (request.Headers.IfModifiedSince.HasValue)
+                if (!request.Headers.IfNoneMatch.Any() && request.Headers.IfModifiedSince.HasValue)
                 {
                     DateTimeOffset? imsdate = request.Headers.IfModifiedSince;
                     DateTimeOffset rsdate;
@@ -43,6 +44,7 @@ namespace VALNEVIK.AccountRight.API.Core.MessageHandlers
                         DateTimeOffset.TryParse(response.Content.Headers.GetValues("Last-Modified").First(), out rsdate) &&
                         imsdate.Value >= rsdate)
                     {
+                        response.Dispose();
                         return request.CreateResponse(HttpStatusCode.NotModified);
                     }
                 }
