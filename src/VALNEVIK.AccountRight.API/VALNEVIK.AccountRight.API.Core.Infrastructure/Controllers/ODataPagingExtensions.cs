@@ -40,8 +40,8 @@ namespace VALNEVIK.AccountRight.API.Core.Controllers
 				{
 					if (values.Length > 0)
 					{
-						var top = Convert.ToInt32(values[(values.Length - 1)]);
-						if (top > maxPageSize)
+						int top;
+						if (int.TryParse(values[(values.Length - 1)], out top) && top > maxPageSize)
 						{
 							parameters.Remove("$top");
 							parameters.Add("$top",

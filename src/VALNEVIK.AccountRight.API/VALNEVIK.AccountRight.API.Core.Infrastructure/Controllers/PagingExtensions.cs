@@ -47,7 +47,7 @@ namespace VALNEVIK.AccountRight.API.Core.Controllers
 						break;
 					default:
 						builder.Append("&");
-						builder.Append(Uri.EscapeUriString(item.Key));
+						builder.Append(Uri.EscapeDataString(item.Key).Replace("%24", "$"));
 						builder.Append("=");
 						builder.Append(Uri.EscapeDataString(item.Value));
 						break;
