@@ -110,7 +110,7 @@ namespace VALNEVIK.AccountRight.API.CompanyFileManager
             }
 
             // Here we check first if the data file guid is valid, otherwise we throw the company not found exception
-            string libRoot = _libService.GetServerRootpath();
+            string libRoot = DoLibraryServiceCall(() => _libService, ls => ls.GetServerRootpath());
             string companyFileLibraryPath = companyFile.LibraryPath.TrimStart('\\');
             productVersion = companyFile.ProductVersion;
 

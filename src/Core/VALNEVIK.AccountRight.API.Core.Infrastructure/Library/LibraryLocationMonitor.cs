@@ -39,6 +39,7 @@ namespace VALNEVIK.AccountRight.API.Core.Library
             catch (Exception e)
             {
                 _logWriter.Warn(string.Format("Could not start monitoring of the '{0}' location: {1}", LibraryRootName, e.Message));
+                _watcher.Dispose();
                 _watcher = null;
             }
         }

@@ -206,7 +206,7 @@ namespace VALNEVIK.AccountRight.API.Core.Security
             finally
             {
                 stopwatch.Stop();
-                LogWriter.LogInformation($"*** CompanyFileCache (SET) took {stopwatch.Elapsed.Milliseconds} milliseconds");
+                LogWriter.LogInformation($"*** CompanyFileCache (SET) took {stopwatch.Elapsed.TotalMilliseconds} milliseconds");
             }
         }
 
@@ -222,7 +222,7 @@ namespace VALNEVIK.AccountRight.API.Core.Security
             finally
             {
                 stopwatch.Stop();
-                LogWriter.LogInformation($"*** CompanyFileCache (GET) took {stopwatch.Elapsed.Milliseconds} milliseconds");
+                LogWriter.LogInformation($"*** CompanyFileCache (GET) took {stopwatch.Elapsed.TotalMilliseconds} milliseconds");
             }
         }
 

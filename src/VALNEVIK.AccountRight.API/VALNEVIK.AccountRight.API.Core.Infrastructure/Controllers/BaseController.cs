@@ -37,8 +37,8 @@ namespace VALNEVIK.AccountRight.API.Core.Controllers
 			}
 
 			var mediaTypes = new[] { "*/*", "application/json", "application/xml", "text/html" };
-			var mediaType = Request.Headers.Accept.Select(m => m.MediaType)
-				.FirstOrDefault(m => mediaTypes.Contains(m.ToLowerInvariant()));
+			var mediaType = Request.Headers.Accept.Select(m => m.MediaType.ToLowerInvariant())
+				.FirstOrDefault(m => mediaTypes.Contains(m));
 
 			var entityFormat = EntityFormat.JSON;
 

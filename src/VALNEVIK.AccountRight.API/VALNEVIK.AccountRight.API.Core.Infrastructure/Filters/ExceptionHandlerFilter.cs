@@ -210,7 +210,7 @@ namespace VALNEVIK.AccountRight.API.Core.Filters
             }
 
             // example exception format: A binary operator with incompatible types was detected. Found operand types 'Edm.Guid' and 'null' for operator kind 'Equal'.
-            const string wrongTypeComparison = "A binary operator with incompatible types was detected. Found operand types 'Edm.(?<val1>.+)' and 'Edm.(?<val2>.+)' for operator kind '(?<val3>.+)'.";
+            const string wrongTypeComparison = "A binary operator with incompatible types was detected. Found operand types '(Edm.)?(?<val1>.+)' and '(Edm.)?(?<val2>.+)' for operator kind '(?<val3>.+)'.";
             r = new Regex(wrongTypeComparison);
             m = r.Match(exceptionMessage);
             if (m.Success)

@@ -34,7 +34,7 @@ namespace VALNEVIK.AccountRight.API.Core.Formatters
 
         public override bool CanReadType(Type type)
         {
-            return typeof(byte[]).IsAssignableFrom(type);
+            return false;
         }
 
         public override bool CanWriteType(Type type)
