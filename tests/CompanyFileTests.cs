@@ -118,8 +118,8 @@ namespace VALNEVIK.AccountRight.API.Tests
         [Fact]
         public void A_product_version_maps_to_the_token_of_its_major_and_minor_version()
         {
-            Assert.Equal(HuxleyDomainToken.V2019_2, HuxleDomainTokenExtensions.GetTokenByProductVersion("2019.2.1"));
-            Assert.Null(HuxleDomainTokenExtensions.GetTokenByProductVersion("2012.1"));
+            Assert.Equal(HuxleyDomainToken.V2019_2, HuxleyDomainTokenExtensions.GetTokenByProductVersion("2019.2.1"));
+            Assert.Null(HuxleyDomainTokenExtensions.GetTokenByProductVersion("2012.1"));
         }
 
         [Fact]

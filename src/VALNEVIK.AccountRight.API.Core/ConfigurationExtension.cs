@@ -141,17 +141,17 @@ namespace VALNEVIK.AccountRight.API.Core
             AuthenticationMessageHandlerBase authHandler)
         {
             // Find Handler that comes before the Company Search, if not found just append it
-            var imh = config.MessageHandlers.FirstOrDefault(
+            var companyFileHandler = config.MessageHandlers.FirstOrDefault(
                 h => h.GetType() == typeof (CompanyFileMessageHandler));
 
-            if (imh == null)
+            if (companyFileHandler == null)
             {
                 config.MessageHandlers.Add(authHandler);
                 return;
             }
 
-            int versionMessageIndex = config.MessageHandlers.IndexOf(imh);
-            config.MessageHandlers.Insert(versionMessageIndex, authHandler);
+            int companyFileHandlerIndex = config.MessageHandlers.IndexOf(companyFileHandler);
+            config.MessageHandlers.Insert(companyFileHandlerIndex, authHandler);
         }
 
         /// <summary>

@@ -46,16 +46,16 @@ namespace VALNEVIK.AccountRight.API.Core
             }
 
             string controllerName;
-            HttpResponseMessage ex;
+            HttpResponseMessage errorResponse;
             try
             {
                 controllerName = GetControllerNameFromRequest(request);
             }
             catch (NullReferenceException)
             {
-                ex = request.CreateResponse(HttpStatusCode.NotFound);
-                ex.Headers.Add("x-valnevik-webapiexception", "V1.0");
-                throw new HttpResponseException(ex);
+                errorResponse = request.CreateResponse(HttpStatusCode.NotFound);
+                errorResponse.Headers.Add("x-valnevik-webapiexception", "V1.0");
+                throw new HttpResponseException(errorResponse);
             }
             string controllerIdentifier = GetPrefix(request) + controllerName;
             bool isVersioned = IsVersioned(request);
@@ -67,13 +67,13 @@ namespace VALNEVIK.AccountRight.API.Core
             int? version = request.GetApiVersion();
             if (!version.HasValue || version == 0 || version > 2)
             {
-                ex = ValidationErrorCodes.InvalidPropertyValue.ValidationErrorCodesToMessage(
+                errorResponse = ValidationErrorCodes.InvalidPropertyValue.ValidationErrorCodesToMessage(
                         request, 
                         HttpStatusCode.BadRequest,
                         string.Format("Unsupported value for {0}", "x-myobapi-version"), 
                         severity: Severity.Error);
 
-                throw new HttpResponseException(ex);
+                throw new HttpResponseException(errorResponse);
             }
 
             return new ControllerIdentification(controllerIdentifier, version);

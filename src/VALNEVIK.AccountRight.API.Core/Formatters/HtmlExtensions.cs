@@ -14,7 +14,7 @@ namespace VALNEVIK.AccountRight.API.Core.Formatters
     {
         public static void ToHtml(this object value, Stream writeStream)
         {
-            string docType = @"<style type = ""text/css""> 
+            string html = @"<style type = ""text/css""> 
     .tableStyle { border: solid 3 white; font-family:Arial; } 
     tr.headerStyle { background-color:#D3D3D3 }
     tr.rowStyle { background-color:#B2B2B2; border: solid 1 black; }
@@ -27,9 +27,9 @@ namespace VALNEVIK.AccountRight.API.Core.Formatters
                     ? enumerableType.GetGenericArguments().First()
                     : (enumerable as IEnumerable<object>).Maybe(a => a.FirstOrDefault()).Maybe(a => a.GetType(), typeof(object));
 
-            docType += enumerable.ToHtmlTable(itemType, "tableStyle", "headerStyle", "rowStyle", "alternate");
+            html += enumerable.ToHtmlTable(itemType, "tableStyle", "headerStyle", "rowStyle", "alternate");
 
-            var bytes = Encoding.UTF8.GetBytes(docType);
+            var bytes = Encoding.UTF8.GetBytes(html);
             writeStream.Write(bytes, 0, bytes.Length);
             writeStream.Flush();
         }

@@ -24,8 +24,8 @@ namespace VALNEVIK.AccountRight.API.Core.MessageHandlers
             if (request.Method == HttpMethod.Get)
             {
                 NameValueCollection queryStringCollection = request.RequestUri.ParseQueryString();
-                string[] nameValueCollection = queryStringCollection.AllKeys;
-                if (nameValueCollection.Any(q => string.Compare(q, "format", StringComparison.OrdinalIgnoreCase) == 0))
+                string[] queryKeys = queryStringCollection.AllKeys;
+                if (queryKeys.Any(q => string.Compare(q, "format", StringComparison.OrdinalIgnoreCase) == 0))
                 {
                     string[] requestFormat = queryStringCollection.GetValues("format");
 
@@ -33,11 +33,11 @@ namespace VALNEVIK.AccountRight.API.Core.MessageHandlers
                     {
                         MediaTypeFormatterCollection formatters = request.GetConfiguration().Formatters;
                         MediaTypeHeaderValue[] mediaTypeHeaderValues = formatters.SelectMany(x => x.SupportedMediaTypes).Distinct().ToArray();
-                        MediaTypeHeaderValue requestedMediaTypeFormatter = mediaTypeHeaderValues.FirstOrDefault(x => x.MediaType.Contains(requestFormat.First()));
-                        if (requestedMediaTypeFormatter != null && !string.IsNullOrEmpty(requestedMediaTypeFormatter.MediaType))
+                        MediaTypeHeaderValue requestedMediaType = mediaTypeHeaderValues.FirstOrDefault(x => x.MediaType.Contains(requestFormat.First()));
+                        if (requestedMediaType != null && !string.IsNullOrEmpty(requestedMediaType.MediaType))
                         {
                             request.Headers.Accept.Clear();
-                            request.Headers.Accept.Add(new MediaTypeWithQualityHeaderValue(requestedMediaTypeFormatter.MediaType));
+                            request.Headers.Accept.Add(new MediaTypeWithQualityHeaderValue(requestedMediaType.MediaType));
                         }
                     }
                 }

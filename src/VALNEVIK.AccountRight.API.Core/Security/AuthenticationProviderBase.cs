@@ -247,7 +247,7 @@ namespace VALNEVIK.AccountRight.API.Core.Security
                 throw new Exception("Neither the Credential Context nor the Product Version are allowed to be null or empty");
             }
 
-            var token = HuxleDomainTokenExtensions.GetTokenByProductVersion(connectionContext.ProductVersion);
+            var token = HuxleyDomainTokenExtensions.GetTokenByProductVersion(connectionContext.ProductVersion);
             if (token == null)
             {
                 throw new ResourceNotFoundException(ResourceNotFoundErrorCode.DomainTokenKeyNotFound);

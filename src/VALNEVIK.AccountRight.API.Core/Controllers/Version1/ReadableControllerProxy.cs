@@ -41,9 +41,9 @@ namespace VALNEVIK.AccountRight.API.Core.Controllers.Version1
         {
             var routeData = UrlHelper.Request.GetRouteData();
 
-            var companyFileId = RequestContext.ConnectionContext.Maybe(c => c.DataCentreLocationCode);
+            var dataCentreLocationCode = RequestContext.ConnectionContext.Maybe(c => c.DataCentreLocationCode);
 
-            var url = UrlHelper.RewriteUrlLink(RequestContext, "ActionApiRoute", new { controller = routeData.Values["controller"], id = instanceId }, companyFileId);
+            var url = UrlHelper.RewriteUrlLink(RequestContext, "ActionApiRoute", new { controller = routeData.Values["controller"], id = instanceId }, dataCentreLocationCode);
 
             return new Uri(url);
         }
@@ -83,12 +83,12 @@ namespace VALNEVIK.AccountRight.API.Core.Controllers.Version1
 
                 var nextPageUri = LinkerExtensions.RewriteUri(UrlHelper.Request.GetNextPageLink(totalEntities), RequestContext, RequestContext.ConnectionContext.Maybe(c => c.DataCentreLocationCode));
 
-                var logEntities = new System.Web.Http.OData.PageResult<TEntity>(
+                var pageResult = new System.Web.Http.OData.PageResult<TEntity>(
                     value,
                     nextPageUri,
                     ((totalEntities > 0) ? (long?)totalEntities : null));
 
-                var content = SerializeEntity(logEntities, entityFormat);
+                var content = SerializeEntity(pageResult, entityFormat);
                 return content;
             }
         }

@@ -65,12 +65,12 @@ namespace VALNEVIK.AccountRight.API.Core.Controllers.Version2
             var validator = new BodyModelValidator();
 
             // Create a model state instance
-            var modelState = new HttpActionContext(new HttpControllerContext { Configuration = new HttpConfiguration() }, new ReflectedHttpActionDescriptor());
+            var actionContext = new HttpActionContext(new HttpControllerContext { Configuration = new HttpConfiguration() }, new ReflectedHttpActionDescriptor());
 
             // Validate against the Model State
-            if (!validator.Validate(instance, typeof(TEntity), new DataAnnotationsModelMetadataProvider(), modelState, string.Empty) && !modelState.ModelState.IsValid)
+            if (!validator.Validate(instance, typeof(TEntity), new DataAnnotationsModelMetadataProvider(), actionContext, string.Empty) && !actionContext.ModelState.IsValid)
             {
-                var errors = modelState.ModelState.Where(e => e.Value.Errors.Any());
+                var errors = actionContext.ModelState.Where(e => e.Value.Errors.Any());
                 var validatorErrors = Enumerable.Empty<ValidationResult>();
 
                 foreach (var error in errors)

@@ -148,9 +148,9 @@ namespace VALNEVIK.AccountRight.API.Core.Controllers.Version2
                     });
         }
 
-        protected virtual string GetEntities(Uri uri, bool isPaged, bool generateUris, EntityFormat isJson)
+        protected virtual string GetEntities(Uri uri, bool isPaged, bool generateUris, EntityFormat entityFormat)
         {
-            var json = ReadableProxy.GetRange(uri, isPaged, generateUris, isJson);
+            var json = ReadableProxy.GetRange(uri, isPaged, generateUris, entityFormat);
             return json;
         }
 

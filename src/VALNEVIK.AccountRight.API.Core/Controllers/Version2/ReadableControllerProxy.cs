@@ -111,7 +111,7 @@ namespace VALNEVIK.AccountRight.API.Core.Controllers.Version2
 
         // Retries once on a timeout. Mind operations that write, as a retry
         // may produce duplicate writes.
-        private static TQ RetryActionOnce<TQ>(Func<TQ> function)
+        private static TResult RetryActionOnce<TResult>(Func<TResult> function)
         {
             try
             {
@@ -149,14 +149,14 @@ namespace VALNEVIK.AccountRight.API.Core.Controllers.Version2
                 {
                     using (var companyFile = CreateCompanyFileInstance())
                     {
-                        var entity2 = Repository.Get(companyFile, id);
+                        var retrievedEntity = Repository.Get(companyFile, id);
                         
-                        if (entity2 == null)
+                        if (retrievedEntity == null)
                         {
                             throw new ResourceNotFoundException(ResourceNotFoundErrorCode.UriResourceNotFoundErrorCode);
                         }
 
-                        if (id != null && entity2.UID != new Guid(id))
+                        if (id != null && retrievedEntity.UID != new Guid(id))
                         {
                             throw new ExpectedEntityNotRetrievedException();
                         }
@@ -164,10 +164,10 @@ namespace VALNEVIK.AccountRight.API.Core.Controllers.Version2
                         
                         if (generateUris)
                         {
-                            UpdateAllEntityUris(entity2);
+                            UpdateAllEntityUris(retrievedEntity);
                         }
 
-                        return entity2;
+                        return retrievedEntity;
                     }
                 }
             });

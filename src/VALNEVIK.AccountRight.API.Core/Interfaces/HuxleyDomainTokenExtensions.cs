@@ -7,7 +7,7 @@ namespace VALNEVIK.AccountRight.API.Core.Interfaces
     /// Maps each <see cref="HuxleyDomainToken"/> to its AccountRight product version, its installers and the
     /// adapter assemblies that may be loaded for it.
     /// </summary>
-    public static class HuxleDomainTokenExtensions
+    public static class HuxleyDomainTokenExtensions
     {
         private const string AdapterModuleName = "VALNEVIK.AccountRight.API.Adapter.dll";
 
