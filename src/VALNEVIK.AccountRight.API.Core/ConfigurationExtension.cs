@@ -1639,10 +1639,9 @@ namespace VALNEVIK.AccountRight.API.Core
                 var loadexception = ex as ReflectionTypeLoadException;
                 if (loadexception != null)
                 {
-                    var reflectionException = loadexception;
-                    Exception[] loaderExceptions = reflectionException.LoaderExceptions;
+                    Exception[] loaderExceptions = loadexception.LoaderExceptions;
 
-                    throw new AggregateException(reflectionException.Message, loaderExceptions);
+                    throw new AggregateException(loadexception.Message, loaderExceptions);
                 }
                 throw;
             }

@@ -15,8 +15,7 @@ namespace VALNEVIK.AccountRight.API.Core
             {
                 var tokenCookieState = dataCookie[name];
 
-                var licenceToken = tokenCookieState[subValueKey];
-                return licenceToken;
+                return tokenCookieState[subValueKey];
             }
 
             return string.Empty;

@@ -176,8 +176,7 @@ namespace VALNEVIK.AccountRight.API.Core
         /// <returns>The cookie value</returns>
         public static string GetUsernameCookie(this HttpRequestMessage request)
         {
-            string usernameCookie = request.Headers.GetCookieSubValue(SessionCookie, UsernameCookie);
-            return usernameCookie;
+            return request.Headers.GetCookieSubValue(SessionCookie, UsernameCookie);
         }
 
         /// <summary>
@@ -187,8 +186,7 @@ namespace VALNEVIK.AccountRight.API.Core
         /// <returns>The cookie value</returns>
         public static string GetAuthorizationTokenCookie(this HttpRequestMessage request)
         {
-            string authorizationTokenCookie = request.Headers.GetCookieSubValue(SessionCookie, AuthorizationTokenCookie);
-            return authorizationTokenCookie;    
+            return request.Headers.GetCookieSubValue(SessionCookie, AuthorizationTokenCookie);
         }
 
         /// <summary>
@@ -201,9 +199,7 @@ namespace VALNEVIK.AccountRight.API.Core
             string username = query.Get(UsernameQueryString);
             string password = query.Get(PasswordQueryString);
 
-            Credentials credentials = new Credentials { Username = username, Password = password };
-
-            return credentials;
+            return new Credentials { Username = username, Password = password };
         }
 
         public static AuthenticationMethod GetAuthenticationMethod(this HttpRequestMessage request)
@@ -211,7 +207,7 @@ namespace VALNEVIK.AccountRight.API.Core
             NameValueCollection query = request.RequestUri.ParseQueryString();
             string username = query.Get(UsernameQueryString);
             bool isQueryTokenTrue = !string.IsNullOrEmpty(GetAuthorizationTokenCookie(request));
-            bool isQueryCredentialsTrue = !string.IsNullOrEmpty(username) ? true : isQueryTokenTrue;
+            bool isQueryCredentialsTrue = !string.IsNullOrEmpty(username) || isQueryTokenTrue;
 
 
             if (!isQueryCredentialsTrue)

@@ -46,9 +46,7 @@ namespace VALNEVIK.AccountRight.API.Core
                 updateBuilder(builder);
             }
 
-            var container = builder.Build();
-
-            return container;
+            return builder.Build();
         }
 
         /// <summary>

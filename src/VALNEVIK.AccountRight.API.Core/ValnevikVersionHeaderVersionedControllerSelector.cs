@@ -58,8 +58,7 @@ namespace VALNEVIK.AccountRight.API.Core
                 throw new HttpResponseException(errorResponse);
             }
             string controllerIdentifier = GetPrefix(request) + controllerName;
-            bool isVersioned = IsVersioned(request);
-            if (!isVersioned)
+            if (!IsVersioned(request))
             {
                 return new ControllerIdentification(controllerIdentifier, 0);
             }

@@ -19,9 +19,9 @@ namespace VALNEVIK.AccountRight.API.Core.Auth
         {
             foreach (XmlNode policyNode in xmlPolicy)
             {
-                if (((XmlNode) policyNode).Name != "policy")
+                if (policyNode.Name != "policy")
                 {
-                    throw new AuthorisationPolicyParseException(string.Format("Unexpected node {0} in document", ((XmlNode)policyNode).Name));
+                    throw new AuthorisationPolicyParseException(string.Format("Unexpected node {0} in document", policyNode.Name));
                 }
 
                 XmlAttribute resourceAttribute = policyNode.Attributes["resource"];

@@ -19,14 +19,12 @@ namespace VALNEVIK.AccountRight.API.Core.DiscoveryHelpers
 
         public ILocalAdapterDiscoveryRegistryKey GetLocalMachineRegistryKey(string registryKeyPath)
         {
-            RegistryKey regKey = Registry.LocalMachine;
-            return GetRegistryKey(registryKeyPath, regKey);
+            return GetRegistryKey(registryKeyPath, Registry.LocalMachine);
         }
 
         public ILocalAdapterDiscoveryRegistryKey GetCurrentUserRegistryKey(string registryKeyPath)
         {
-            RegistryKey regKey = Registry.CurrentUser;
-            return GetRegistryKey(registryKeyPath, regKey);
+            return GetRegistryKey(registryKeyPath, Registry.CurrentUser);
         }
 
         private ILocalAdapterDiscoveryRegistryKey GetRegistryKey(string registryKeyPath, RegistryKey regKey)

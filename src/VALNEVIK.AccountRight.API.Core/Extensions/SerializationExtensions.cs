@@ -38,8 +38,7 @@ namespace VALNEVIK.AccountRight.API.Core.Extensions
 
                 using (var reader = new StreamReader(memoryStream))
                 {
-                    var returnValue = reader.ReadToEnd();
-                    return returnValue;
+                    return reader.ReadToEnd();
                 }
             }
         }
@@ -60,8 +59,7 @@ namespace VALNEVIK.AccountRight.API.Core.Extensions
 
                 using (var reader = new StreamReader(memoryStream))
                 {
-                    var returnValue = reader.ReadToEnd();
-                    return returnValue;
+                    return reader.ReadToEnd();
                 }
             }
         }

@@ -133,9 +133,7 @@ namespace VALNEVIK.AccountRight.API.Core.MessageHandlers
                                            }
                                        });
 
-                var bdResponse =
-                    request.CreateResponse(HttpStatusCode.BadRequest, invalidGuidError);
-                return bdResponse;
+                return request.CreateResponse(HttpStatusCode.BadRequest, invalidGuidError);
             }
 
             return

@@ -63,8 +63,7 @@ namespace VALNEVIK.AccountRight.API.Core.Security
                 return string.Empty;
             }
 
-            var rawAuthorizationToken = authenticationHeaderValue.Parameter.Trim();
-            return rawAuthorizationToken;
+            return authenticationHeaderValue.Parameter.Trim();
         }
 
         /// <summary>

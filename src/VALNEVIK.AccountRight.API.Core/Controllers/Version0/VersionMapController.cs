@@ -90,10 +90,8 @@ namespace VALNEVIK.AccountRight.API.Core.Controllers.Version0
 
         public static IQueryable<VersionMap> ResourceAvailabilitiesForVersion(int apiVersion, Version cfVersion)
         {
-            var available = ResourceAvailabilities.Where(x => x.Version == string.Format("v{0}", apiVersion)
+            return ResourceAvailabilities.Where(x => x.Version == string.Format("v{0}", apiVersion)
                   && new Version(x.FromProductVersion) <= cfVersion && new Version(x.ToProductVersion ?? "9999.99") >= cfVersion);
-
-            return available; 
         }
 
         public static IQueryable<VersionMap> ResourceAvailabilitiesCheck(int apiVersion, Version cfVersion, CountryCode countryCode)

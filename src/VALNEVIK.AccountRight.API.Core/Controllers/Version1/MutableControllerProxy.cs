@@ -59,8 +59,7 @@ namespace VALNEVIK.AccountRight.API.Core.Controllers.Version1
                 isNew = savedEntity.IsNew();
                 location = savedEntity.Uri;
 
-                var content = SerializeEntity(savedEntity, entityFormat);
-                return content;
+                return SerializeEntity(savedEntity, entityFormat);
             }
         }
 

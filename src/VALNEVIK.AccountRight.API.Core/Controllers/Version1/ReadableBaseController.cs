@@ -63,8 +63,7 @@ namespace VALNEVIK.AccountRight.API.Core.Controllers.Version1
 		protected ReadableBaseController(IApiConfiguration configuration, IApiRequestContext requestContext, IHuxleyDomainManager huxleyDomainManager)
 		{
 			_configuration = configuration;
-			object proxy = huxleyDomainManager.ControllerProxyAndUnwrap<TProxy, TEntity>(requestContext);
-			ReadableProxy = (IReadableControllerProxy)proxy;
+			ReadableProxy = (IReadableControllerProxy)huxleyDomainManager.ControllerProxyAndUnwrap<TProxy, TEntity>(requestContext);
 		}
 
 		#region Abstract Methods

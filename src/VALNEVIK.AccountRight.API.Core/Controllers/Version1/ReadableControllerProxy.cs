@@ -88,8 +88,7 @@ namespace VALNEVIK.AccountRight.API.Core.Controllers.Version1
                     nextPageUri,
                     ((totalEntities > 0) ? (long?)totalEntities : null));
 
-                var content = SerializeEntity(pageResult, entityFormat);
-                return content;
+                return SerializeEntity(pageResult, entityFormat);
             }
         }
 
@@ -108,8 +107,7 @@ namespace VALNEVIK.AccountRight.API.Core.Controllers.Version1
 
                 UpdateEntityUri(entity);
 
-                var content = SerializeEntity(entity, entityFormat);
-                return content;
+                return SerializeEntity(entity, entityFormat);
             }
         }
     }

@@ -93,7 +93,7 @@ namespace VALNEVIK.AccountRight.API.Core.Controllers.Version2
 
             var uri = LinkerExtensions.RewriteUrlLink(url, configuration, detailRouteName, new {prefix = attribute.Prefix, controller = controllerName.Maybe(t => t, string.Empty), id = identifier}, dataCentreLocationCode);
 
-            return uri.Maybe(t => new Uri(t), (Uri) null);
+            return uri.Maybe(t => new Uri(t), null);
         }
     }
 }

@@ -87,11 +87,9 @@ namespace VALNEVIK.AccountRight.API.Core.Controllers.Version2
                         var exception = e.Exception as ValidationResultException;
                         if (exception != null)
                         {
-                            var validationException = exception;
-
-                            message = validationException.ValidationResult.Message;
-                            code = validationException.ValidationResult.ErrorCode;
-                            name = validationException.ValidationResult.Name;
+                            message = exception.ValidationResult.Message;
+                            code = exception.ValidationResult.ErrorCode;
+                            name = exception.ValidationResult.Name;
                         }
                         return new ValidationResult(Error.CreateError(code, name, message, fieldPath));
                     }));

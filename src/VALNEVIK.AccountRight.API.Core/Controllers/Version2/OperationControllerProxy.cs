@@ -116,7 +116,7 @@ namespace VALNEVIK.AccountRight.API.Core.Controllers.Version2
 
             UrlHelper = BuildUrlHelper(requestUri);
 
-            string handleUnexpectedException = HandleUnexpectedException(delegate
+            return HandleUnexpectedException(delegate
             {
                 using (new StopwatchProfiling(RequestLogWriter, $"OperationControllerProxy::Process({typeof(TRequest).Name})"))
                 // don't modify string! used for profiling
@@ -132,7 +132,6 @@ namespace VALNEVIK.AccountRight.API.Core.Controllers.Version2
                     }
                 }
             });
-            return handleUnexpectedException;
         }
 
         private static void ValidateNonNullEntity(TRequest entity)

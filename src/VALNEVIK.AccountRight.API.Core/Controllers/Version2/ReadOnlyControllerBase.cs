@@ -27,8 +27,7 @@ namespace VALNEVIK.AccountRight.API.Core.Controllers.Version2
         {
             RequestLogWriter = requestLogWriter;
 
-            object proxy = huxleyDomainManager.Controller2ProxyAndUnwrap<TControllerProxy, TApiEntity>(requestContext);
-            ReadableProxy = (IReadableControllerProxy)proxy;
+            ReadableProxy = (IReadableControllerProxy)huxleyDomainManager.Controller2ProxyAndUnwrap<TControllerProxy, TApiEntity>(requestContext);
         }
 
         // GET: api/{version}/<controller>

@@ -78,8 +78,7 @@ namespace VALNEVIK.AccountRight.API.Core.Controllers.Version2
                             return null;
                         }
 
-                        var proxy = huxleyDomainManager.Controller2ProxyAndUnwrap<TProxy, TEntity>(requestContext);
-                        return (IReadableControllerProxy)proxy;
+                        return (IReadableControllerProxy)huxleyDomainManager.Controller2ProxyAndUnwrap<TProxy, TEntity>(requestContext);
                     });
         }
 
@@ -100,9 +99,7 @@ namespace VALNEVIK.AccountRight.API.Core.Controllers.Version2
                         {
                             DateTime? lastModified;
                             var content = ReadableProxy.Get(Request.RequestUri, id, generateUris, requestedFormat, out lastModified);
-                            var value = CreateResponseMessage(content, GetMediaType(requestedFormat), lastModified);
-
-                            return value;
+                            return CreateResponseMessage(content, GetMediaType(requestedFormat), lastModified);
                         }
                     });
         }
@@ -141,17 +138,14 @@ namespace VALNEVIK.AccountRight.API.Core.Controllers.Version2
                             Request.ApplyPaging(DefaultPageSize, MaxPageSize);
 
                             var content = GetEntities(Request.RequestUri, isPagedRequest, generateUris, requestedFormat);
-                            var value = CreateResponseMessage(content, GetMediaType(requestedFormat));
-
-                            return value;
+                            return CreateResponseMessage(content, GetMediaType(requestedFormat));
                         }
                     });
         }
 
         protected virtual string GetEntities(Uri uri, bool isPaged, bool generateUris, EntityFormat entityFormat)
         {
-            var json = ReadableProxy.GetRange(uri, isPaged, generateUris, entityFormat);
-            return json;
+            return ReadableProxy.GetRange(uri, isPaged, generateUris, entityFormat);
         }
 
         protected override void Dispose(bool disposing)
