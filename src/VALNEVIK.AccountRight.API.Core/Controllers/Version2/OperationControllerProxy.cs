@@ -29,7 +29,6 @@ namespace VALNEVIK.AccountRight.API.Core.Controllers.Version2
         where TRequest : class
         where TResponse : class
     {
-        // Methods
         public OperationControllerProxy(IApiRequestContext requestContext, Func<IApiCompanyFile> createCompanyFileInstance, IOperationRepository<IApiCompanyFile, TRequest, TResponse> repository)
         {
             this.RequestContext = requestContext;
@@ -98,7 +97,6 @@ namespace VALNEVIK.AccountRight.API.Core.Controllers.Version2
         }
         #endregion
 
-        // Properties
         protected IApiRequestContext RequestContext { get; private set; }
         protected Func<IApiCompanyFile> CreateCompanyFileInstance { get; private set; }
         protected IOperationRepository<IApiCompanyFile, TRequest, TResponse> Repository { get; private set; }
